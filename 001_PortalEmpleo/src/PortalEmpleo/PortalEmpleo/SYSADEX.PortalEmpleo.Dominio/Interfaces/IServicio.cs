@@ -1,0 +1,11 @@
+namespace SYSADEX.PortalEmpleo.Dominio.Interfaces
+{
+    public interface IServicio<T> where T : class
+    {
+        T Obtener(int id);
+        void Borrar(T id);
+        void Actualizar(T obj);
+        void Anyadir(T obj);
+        void GuardarCambios();
+    }
+}

@@ -1,0 +1,6 @@
+namespace SYSADEX.PortalEmpleo.Dominio
+{
+    public class Administrador : Usuario
+    {
+    }
+}

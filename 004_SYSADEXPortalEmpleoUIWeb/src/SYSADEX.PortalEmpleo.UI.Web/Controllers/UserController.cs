@@ -1,0 +1,279 @@
+using System;
+using System.Web;
+using System.Web.Mvc;
+using SYSADEX.PortalEmpleo.Dominio;
+using SYSADEX.PortalEmpleo.Dominio.Servicio;
+using SYSADEX.PortalEmpleo.Dominio.Servicio.Utiles;
+using SYSADEX.PortalEmpleo.Infraestructura.Datos;
+using SYSADEX.PortalEmpleo.Infraestructura.Datos.Repositorios;
+using SYSADEX.PortalEmpleo.UI.Web.Models.Utiles;
+using System.Configuration;
+
+namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
+{
+    public class UserController : Controller
+    {
+        private string cadenaConexion;
+        private UnidadTrabajo unidadTrabajo;
+
+        public UserController()
+        {
+            cadenaConexion = ConfigurationManager.ConnectionStrings["SYSADEXPortalEmpleoConexion"].ConnectionString;
+            UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion);
+        }
+
+        [HttpGet]
+        public ActionResult Registro(String tipo)
+        {
+            ViewBag.TipoUsuario = tipo;
+            return View("~/Views/User/ViewRegistroUsuario.cshtml");
+        }
+
+        [HttpGet]
+        public String PantallaAccesoDatos()
+        {
+            return this.RenderPartialViewToString("Controles/vucIniciarSesion", null);
+        }
+
+        [HttpPost]
+        public String CompruebaDatosLogin(String email, String password)
+        {
+            String respuesta = "KO";
+            UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion);
+            Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == email && p.Clave == password);
+            if (usuario != null)
+            {
+                MiSesion miSesion = new MiSesion()
+                {
+                    Logueado = true,
+                    TipoUsuario = TipoUsuarioToString(usuario),
+                    UsuarioIdLogueado = usuario.UsuarioId,
+                    NombreUsuario = usuario.NombreUsuario,
+                    PasswordLoginUsuario = password,
+                    EmailLoginUsuario = email
+                };
+                Session["MiSesion"] = miSesion;
+                respuesta = "OK";
+            }
+            return respuesta;
+        }
+
+        [HttpPost]
+        public RedirectToRouteResult InicioSesion()
+        {
+            MiSesion miSesion = null;
+            bool inicioSesion = false;
+            if (Session["MiSesion"] != null)
+            {
+                miSesion = Session["MiSesion"] as MiSesion;
+                if (miSesion.EmailLoginUsuario == Request["txtEmailLogin"].ToString() && miSesion.PasswordLoginUsuario == Request["txtContrasenya"].ToString())
+                {
+                    inicioSesion = true;
+                }
+            }
+            else
+            {
+                UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion);
+                Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == Request["txtEmailLogin"].ToString() && p.Clave == Request["txtContrasenya"].ToString());
+                if (usuario != null)
+                {
+                    miSesion = new MiSesion()
+                    {
+                        Logueado = true,
+                        TipoUsuario = TipoUsuarioToString(usuario),
+                        UsuarioIdLogueado = usuario.UsuarioId,
+                        NombreUsuario = usuario.NombreUsuario
+                    };
+                    Session["MiSesion"] = miSesion;
+                    inicioSesion = true;
+
+                }
+            }
+            if (inicioSesion == true)
+            {
+                return RedirectToAction("Index", new { controller = "Home" });
+            }
+            return null;
+        }
+
+        private string TipoUsuarioToString(Usuario usuario)
+        {
+            string tipo = "";
+            if (usuario is Candidato)
+            {
+                tipo = "C";
+            }
+            else if (usuario is Empresa)
+            {
+                tipo = "E";
+            }
+            else if (usuario is Administrador)
+            {
+                tipo = "A";
+            }
+            return tipo;
+        }
+
+        public String OlvidarContrasenya()
+        {
+            return "Cambio Contraeña";
+        }
+
+        [HttpPost]
+        public RedirectToRouteResult Registro()
+        {
+            string tipoUsuario = Request["hiddenTipoUsuario"].ToString();
+            string nombreUsuario = Request["txtNombreUsuario"].ToString();
+            string mail = Request["txtEmailLogin"].ToString();
+            string contrasenya = Request["txtContrasenya"].ToString();
+            string confirmaCtsnya = Request["txtConfirmaContraseña"].ToString();
+            int iUsuarioId = 0;
+
+            UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion);
+            Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == mail && p.Clave == contrasenya);
+            if (usuario != null)
+            {
+                Response.Write("<script type='text/javascript'>alert('Usuario ya existe');</script>");
+                Response.End();
+            }
+            if (tipoUsuario == "C")
+            {
+                using (CandidatoServicio servicio = new CandidatoServicio(unidadTrabajo))
+                {
+                    Candidato can = new Candidato()
+                    {
+                        Clave = contrasenya,
+                        Email = mail,
+                        NombreUsuario = nombreUsuario,
+                    };
+                    servicio.Anyadir(can);
+                    servicio.GuardarCambios();
+                    iUsuarioId = can.UsuarioId;
+                }
+            }
+            else if (tipoUsuario == "E")
+            {
+                using (EmpresaServicio servicio = new EmpresaServicio(unidadTrabajo))
+                {
+                    Empresa emp = new Empresa()
+                    {
+                        Clave = contrasenya,
+                        Email = mail,
+                        NombreUsuario = nombreUsuario,
+                    };
+                    servicio.Anyadir(emp);
+                    servicio.GuardarCambios();
+                    iUsuarioId = emp.UsuarioId;
+                }
+            }
+            else if (tipoUsuario == "A")
+            {
+                using (AdministradorServicio servicio = new AdministradorServicio(unidadTrabajo))
+                {
+                    Administrador adm = new Administrador()
+                    {
+                        Clave = contrasenya,
+                        Email = mail,
+                        NombreUsuario = nombreUsuario,
+                    };
+                    servicio.Anyadir(adm);
+                    servicio.GuardarCambios();
+                    iUsuarioId = adm.UsuarioId;
+                }
+            }
+            MiSesion miSesion = new MiSesion()
+            {
+                Logueado = true,
+                TipoUsuario = tipoUsuario,
+                UsuarioIdLogueado = iUsuarioId,
+                NombreUsuario = nombreUsuario,
+                EmailLoginUsuario = mail,
+                PasswordLoginUsuario = contrasenya
+            };
+            Session["MiSesion"] = miSesion;
+            return RedirectToAction("Index", new { controller = "Home" });
+        }
+
+        public RedirectToRouteResult CerrarSesion()
+        {
+            Session.Clear();
+            return RedirectToAction("Index", new { controller = "Home" });
+        }
+
+        [HttpPost]
+        public ViewResult EditPerfilUsuario(Usuario usuario)
+        {
+            Usuario u = null;
+            MiSesion miSesion = (Session["MiSesion"] as MiSesion);
+            using (UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion))
+            {
+                u = unidadTrabajo.Usuarios.Primer(p => p.UsuarioId == miSesion.UsuarioIdLogueado);
+                if (usuario != null)
+                {
+                    u.NombreUsuario = usuario.NombreUsuario;
+                    u.Clave = usuario.Clave;
+                    unidadTrabajo.GrabarCambios();
+                    miSesion.NombreUsuario = u.NombreUsuario;
+                    Session["MiSesion"] = miSesion;
+                }
+
+            }
+            ViewResult vr = View("~/Views/User/ViewPerfilUsuario.cshtml", u);
+            return vr;
+        }
+
+        [HttpGet]
+        public ViewResult PerfilUsuario()
+        {
+            Usuario u = new Usuario();
+            MiSesion miSesion = (Session["MiSesion"] as MiSesion);
+            using (UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion))
+            {
+                u = unidadTrabajo.Usuarios.Primer(p => p.UsuarioId == miSesion.UsuarioIdLogueado);
+            }
+            ViewResult vr = View("~/Views/User/ViewPerfilUsuario.cshtml", u);
+            return vr;
+
+        }
+
+        [HttpGet]
+        public ViewResult OlvidoClave()
+        {
+            return View("~/Views/User/ViewCambioClaveUsuario.cshtml");
+        }
+
+        [HttpPost]
+        public String EnviaMail(string email)
+        {
+            string respuesta = "KO";
+            using (UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion))
+            {
+                try
+                {
+                    Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == email);
+                    if (usuario != null)
+                    {
+                        usuario.Clave = Util.GeneraStringAleatorio();
+                        unidadTrabajo.GrabarCambios();
+                        string subject = System.Configuration.ConfigurationManager.AppSettings["emailSubject"];
+                        string body = System.Configuration.ConfigurationManager.AppSettings["bodyEmailNuevoPassword"];
+                        body = String.Format(body, usuario.Clave);
+                        System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
+                        mail.To.Add(email);
+                        mail.Subject = subject;
+                        mail.Body = body;
+                        System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
+                        smtp.Send(mail);
+                        respuesta = "OK";
+                    }
+                }
+                catch (Exception)
+                {
+                    respuesta = "KO";
+                }
+            }
+            return respuesta;
+        }
+    }
+
+}

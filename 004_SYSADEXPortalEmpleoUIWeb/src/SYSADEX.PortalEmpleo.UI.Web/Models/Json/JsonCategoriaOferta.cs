@@ -1,0 +1,8 @@
+namespace SYSADEX.PortalEmpleo.UI.Web.Models.Json
+{
+    public class JsonCategoriaOferta
+    {
+        public int Id { get; set; }
+        public string Nombre { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+using System.IO;
+using System.Web.Mvc;
+
+namespace SYSADEX.PortalEmpleo.UI.Web.Models.Utiles
+{
+    public static class ControllerExtension
+    {
+        public static string RenderPartialViewToString(this Controller controller, string viewName, object model)
+        {
+            if (string.IsNullOrEmpty(viewName))
+                viewName = controller.ControllerContext.RouteData.GetRequiredString("action");
+
+            controller.ViewData.Model = model;
+
+            using (var sw = new StringWriter())
+            {
+                ViewEngineResult viewResult = ViewEngines.Engines.FindPartialView(controller.ControllerContext, viewName);
+
+                var viewContext = new ViewContext(controller.ControllerContext, viewResult.View, controller.ViewData, controller.TempData, sw);
+
+                viewResult.View.Render(viewContext, sw);
+
+                return sw.GetStringBuilder().ToString();
+            }
+        }
+    }
+}
