@@ -134,7 +134,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         /// <param name="inicioPagina">Indica la página desde la que se quiere recoger las experiencias del candidato</param>
         /// <param name="NumeroResultados">Número de experiencias que quiero que trate la consulta</param>
         /// <returns>Lista de experiencias laborales</returns>
-        public List<ExperienciaLaboral> ListarExperienciasLaborales(int idCandidato, int? inicioPagina, int? NumeroResultados)
+        public List<ExperienciaLaboral> ListarExperienciasLaborales(int idCandidato, int? inicioPagina = null, int? NumeroResultados = null)
         {
             Candidato candidato = query.Where(p => p.UsuarioId == idCandidato).Include(p => p.ExperienciasLaborales).FirstOrDefault();
 
@@ -200,7 +200,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         /// <param name="inicioPagina">Indica la página desde la que se quiere recoger los estudios del candidato</param>
         /// <param name="NumeroResultados">Número de estudios que quiero que trate la consulta</param>
         /// <returns>Lista de estudios</returns>
-        public List<Estudio> ListarEstudios(int idCandidato, int? inicioPagina, int? NumeroResultados)
+        public List<Estudio> ListarEstudios(int idCandidato, int? inicioPagina = null, int? NumeroResultados = null)
         {
             Candidato candidato = query.Where(p => p.UsuarioId == idCandidato).Include(p => p.Estudios).FirstOrDefault();
 
@@ -269,7 +269,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         /// <param name="inicioPagina">Indica la página desde la que se quiere recoger los conocimientos del candidato</param>
         /// <param name="NumeroResultados">Número de conocimientos que quiero que trate la consulta</param>
         /// <returns>Lista de conocimientos</returns>
-        public List<Conocimiento> ListarConocimientos(int idCandidato, int? inicioPagina, int? NumeroResultados)
+        public List<Conocimiento> ListarConocimientos(int idCandidato, int? inicioPagina = null, int? NumeroResultados = null)
         {
             Candidato candidato = query.Where(p => p.UsuarioId == idCandidato).Include(p => p.Conocimientos).FirstOrDefault();
 
@@ -339,7 +339,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         /// <param name="inicioPagina">Indica la página desde la que se quiere recoger las ofertas </param>
         /// <param name="NumeroResultados">Número de ofertas que quiero que trate la consulta</param>
         /// <returns>Lista de ofertas</returns>
-        public List<DatosOfertaTrabajo> ListarOfertasInscritas(int idCandidato, int? inicioPagina, int? NumeroResultados)
+        public List<DatosOfertaTrabajo> ListarOfertasInscritas(int idCandidato, int? inicioPagina = null, int? NumeroResultados = null)
         {
             List<DatosOfertaTrabajo> ofertasCandidato = new List<DatosOfertaTrabajo>();
 

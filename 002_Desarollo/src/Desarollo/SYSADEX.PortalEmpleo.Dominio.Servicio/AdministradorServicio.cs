@@ -8,7 +8,7 @@ using System.Data.Entity;
 
 namespace SYSADEX.PortalEmpleo.Dominio.Servicio
 {
-    public class AdministradorServicio :IServicio<Administrador>
+    public class AdministradorServicio :IServicio<Administrador>, System.IDisposable
     {
         private UnidadTrabajo unidadTrabajo = null;
         private IQueryable<Administrador> query = null;

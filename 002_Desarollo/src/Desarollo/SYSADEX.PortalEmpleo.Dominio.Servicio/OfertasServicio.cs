@@ -6,12 +6,12 @@ using SYSADEX.PortalEmpleo.Infraestructura.Datos;
 using SYSADEX.PortalEmpleo.Dominio.Interfaces;
 using SYSADEX.PortalEmpleo.Dominio;
 using System.Data.Entity;
-using System.Data.Objects;
+using System.Data.Entity.Core.Objects;
 using System.Text;
 
 namespace SYSADEX.PortalEmpleo.Dominio.Servicio
 {
-    public class OfertasServicio : IServicio<OfertaTrabajo>
+    public class OfertasServicio : IServicio<OfertaTrabajo>, IDisposable
     {
         private UnidadTrabajo unidadTrabajo = null;
         private IQueryable<OfertaTrabajo> query = null;

@@ -1,5 +1,5 @@
 using System.Data.Entity.ModelConfiguration;
-using System.ComponentModel.DataAnnotations;
+using System.ComponentModel.DataAnnotations.Schema;
 using SYSADEX.PortalEmpleo.Dominio;
 
 namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Modelo.Mapeos

@@ -57,7 +57,7 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Repositorios
         /// </summary>
         public void Borrar(T obj)
         {
-            if ((contexto.Entry<T>(obj).State == System.Data.EntityState.Detached))
+            if ((contexto.Entry<T>(obj).State == System.Data.Entity.EntityState.Detached))
             {
                 contexto.Set<T>().Attach(obj);
             }
@@ -72,7 +72,7 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Repositorios
         public void Actualizar(T obj)
         {
             contexto.Set<T>().Attach(obj);
-            contexto.Entry<T>(obj).State = System.Data.EntityState.Modified;
+            contexto.Entry<T>(obj).State = System.Data.Entity.EntityState.Modified;
         }
 
         /// <summary>

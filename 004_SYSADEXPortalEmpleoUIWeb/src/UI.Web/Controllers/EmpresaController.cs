@@ -127,10 +127,10 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             {
                 using (servicioEmpresa)
                 {
-                    EstadoInscripcionOfertaEnum estadoInscripcion = EstadoInscripcionOfertaEnum.Inscrito;
+                    EstadoInscripcionOfertaEnum estadoInscripcion = EstadoInscripcionOfertaEnum.EnProcesoRevision;
                     if (Descartar)
                     {
-                        estadoInscripcion = EstadoInscripcionOfertaEnum.Descartado;
+                        estadoInscripcion = EstadoInscripcionOfertaEnum.Descartada;
                     }
                     servicioEmpresa.CambiarEstadoInscripcionCandidato(idInscripcion, estadoInscripcion);
                     servicioEmpresa.GuardarCambios();

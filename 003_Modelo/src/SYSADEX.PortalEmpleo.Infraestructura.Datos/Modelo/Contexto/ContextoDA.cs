@@ -60,7 +60,7 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Modelo.Contexto
 
                     foreach (var c in categorias)
                     {
-                        categoria = new CategoriaOferta {Titulo = c.Value};
+                        categoria = new CategoriaOferta {Titulo = c.Element("texto").Value};
 
                         foreach(var subCatNode in c.Descendants("subcategorias").Descendants("subcategoria"))
                         {

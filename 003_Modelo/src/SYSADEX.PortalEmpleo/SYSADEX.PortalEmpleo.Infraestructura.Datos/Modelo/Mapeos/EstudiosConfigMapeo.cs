@@ -15,7 +15,7 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Modelo.Mapeos
 
             this.Property(p => p.EstudioId)
                     .HasColumnName("EST_ID")
-                    .HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.DatabaseGeneratedOption.Identity);
+                    .HasDatabaseGeneratedOption(System.ComponentModel.DataAnnotations.Schema.DatabaseGeneratedOption.Identity);
 
             this.Property(p => p.Centro)
                     .HasColumnName("EST_CENTROESTUDIO")
