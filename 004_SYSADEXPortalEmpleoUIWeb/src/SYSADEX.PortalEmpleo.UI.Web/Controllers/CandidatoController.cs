@@ -77,7 +77,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                         //Guardar imagen
                         var ruta = Server.MapPath("~/Content/files/candidato/fotos");
                         var fileName = ficheroFotoCandidato.FileName;
-                        var path = ruta +"\\"+ candidato.UsuarioId.ToString()+"."+ extension;
+                        var path = System.IO.Path.Combine(ruta, candidato.UsuarioId.ToString()+"."+ extension);
                         ficheroFotoCandidato.SaveAs(path);
                         this.ViewBag.NombreFichero = candidato.UsuarioId.ToString() + "." + this.extension;
 
@@ -214,11 +214,12 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 if (candidato.UsuarioId == miCandidato.UsuarioId)
                 {
                     miCandidato.CartaPresentacion = candidato.CartaPresentacion;
+                    this.servicioCandidato.GuardarCambios();
                     if (fileCV != null && fileCV.ContentLength > 0)
                     {
                         var ruta = Server.MapPath("~/Content/files/candidato/CV");
                         var fileName = fileCV.FileName;
-                        var path = ruta + "\\" + miCandidato.UsuarioId.ToString() + ".pdf";
+                        var path = System.IO.Path.Combine(ruta, miCandidato.UsuarioId.ToString() + ".pdf");
                         fileCV.SaveAs(path);
                     }
                 }

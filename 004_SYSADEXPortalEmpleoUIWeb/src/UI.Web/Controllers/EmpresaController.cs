@@ -64,7 +64,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                         var path = Server.MapPath("~/Content/files/empresa/fotos");
 
                         var fileName = logoEmpresa.FileName;
-                        var fullPath = path + @"\" + empresaRetorno.UsuarioId.ToString() + "." + extension;
+                        var fullPath = System.IO.Path.Combine(path, empresaRetorno.UsuarioId.ToString() + "." + extension);
                         logoEmpresa.SaveAs(fullPath);
                         ViewBag.NombreFichero = empresaRetorno.UsuarioId.ToString() +"."+ extension;
                     }
