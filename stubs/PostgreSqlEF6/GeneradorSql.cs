@@ -124,6 +124,20 @@ namespace PostgreSqlEF6
                     };
                     return "SELECT * FROM " + Tabla(conjunto);
 
+                case DbExpressionKind.NewInstance:
+                    var filas = ((DbNewInstanceExpression)expresion).Arguments.Select(a =>
+                    {
+                        var columnasFila = new List<string>();
+                        var formaFila = Aplanar(Escalar(a), columnasFila);
+                        return new KeyValuePair<Valor, string>(formaFila, "SELECT " + string.Join(", ", columnasFila));
+                    }).ToList();
+                    if (filas.Count != 1)
+                    {
+                        throw new NotSupportedException("PostgreSqlEF6: colección de " + filas.Count + " elementos");
+                    }
+                    forma = filas[0].Key;
+                    return filas[0].Value;
+
                 case DbExpressionKind.Filter:
                     var filtro = (DbFilterExpression)expresion;
                     origen = Ligar(filtro.Input, out alias, out forma);
