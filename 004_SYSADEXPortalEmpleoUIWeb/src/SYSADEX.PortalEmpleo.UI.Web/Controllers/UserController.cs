@@ -74,7 +74,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             else
             {
                 UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion);
-                Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == Request["txtEmailLogin"].ToString() && p.Clave == Request["txtContrasenya"].ToString());
+                string email = Request["txtEmailLogin"].ToString(), contrasenya = Request["txtContrasenya"].ToString();
+                Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == email && p.Clave == contrasenya);
                 if (usuario != null)
                 {
                     miSesion = new MiSesion()
