@@ -169,37 +169,15 @@ namespace PostgreSqlEF6
                     origen = Subconsulta(limite.Argument, out alias, out forma);
                     return "SELECT " + alias + ".* FROM " + origen + " LIMIT " + Escalar(limite.Limit).Sql;
 
-                case DbExpressionKind.Distinct:
-                    origen = Subconsulta(((DbUnaryExpression)expresion).Argument, out alias, out forma);
-                    return "SELECT DISTINCT " + alias + ".* FROM " + origen;
-
                 case DbExpressionKind.InnerJoin:
                 case DbExpressionKind.LeftOuterJoin:
-                case DbExpressionKind.FullOuterJoin:
                     var union = (DbJoinExpression)expresion;
                     origen = Ligar(union.Left, out alias, out forma) +
-                        (expresion.ExpressionKind == DbExpressionKind.InnerJoin ? " INNER JOIN " :
-                         expresion.ExpressionKind == DbExpressionKind.LeftOuterJoin ? " LEFT OUTER JOIN " : " FULL OUTER JOIN ") +
+                        (expresion.ExpressionKind == DbExpressionKind.InnerJoin ? " INNER JOIN " : " LEFT OUTER JOIN ") +
                         Ligar(union.Right, out alias2, out forma2) + " ON " + Escalar(union.JoinCondition).Sql;
                     return SeleccionFilas(new[] { union.Left, union.Right }, origen, out forma);
 
-                case DbExpressionKind.CrossJoin:
-                    var producto = (DbCrossJoinExpression)expresion;
-                    origen = string.Join(" CROSS JOIN ", producto.Inputs.Select(i => Ligar(i, out alias, out forma2)));
-                    return SeleccionFilas(producto.Inputs, origen, out forma);
-
-                case DbExpressionKind.CrossApply:
-                case DbExpressionKind.OuterApply:
-                    var aplicacion = (DbApplyExpression)expresion;
-                    origen = Ligar(aplicacion.Input, out alias, out forma);
-                    origen += expresion.ExpressionKind == DbExpressionKind.CrossApply
-                        ? " CROSS JOIN LATERAL " + Ligar(aplicacion.Apply, out alias, out forma)
-                        : " LEFT JOIN LATERAL " + Ligar(aplicacion.Apply, out alias, out forma) + " ON TRUE";
-                    return SeleccionFilas(new[] { aplicacion.Input, aplicacion.Apply }, origen, out forma);
-
                 case DbExpressionKind.UnionAll:
-                case DbExpressionKind.Intersect:
-                case DbExpressionKind.Except:
                     var binaria = (DbBinaryExpression)expresion;
                     Valor formaDerecha;
                     string izquierda = Subconsulta(binaria.Left, out alias, out forma);
@@ -210,7 +188,7 @@ namespace PostgreSqlEF6
                     var formaResultado = Renombrar(forma, nombres, ref posicion);
                     var sql = "SELECT " + string.Join(", ", hojasIzquierda.Select((h, i) => alias + "." + Identificador(h) + " AS " + Identificador(nombres[i]))) +
                         " FROM " + izquierda +
-                        (expresion.ExpressionKind == DbExpressionKind.UnionAll ? " UNION ALL " : expresion.ExpressionKind == DbExpressionKind.Intersect ? " INTERSECT " : " EXCEPT ") +
+                        " UNION ALL " +
                         "SELECT " + string.Join(", ", Hojas(formaDerecha).Select(h => alias2 + "." + Identificador(h))) + " FROM " + derecha;
                     forma = formaResultado;
                     return sql;
@@ -274,12 +252,11 @@ namespace PostgreSqlEF6
             {
                 throw new NotSupportedException("PostgreSqlEF6: agregado no admitido");
             }
-            var nombre = funcion.Function.Name == "BigCount" ? "COUNT" : funcion.Function.Name.ToUpperInvariant();
-            if (nombre != "COUNT" && nombre != "SUM" && nombre != "MAX" && nombre != "MIN" && nombre != "AVG")
+            if (funcion.Function.Name != "Count" || funcion.Distinct)
             {
                 throw new NotSupportedException("PostgreSqlEF6: agregado no admitido: " + funcion.Function.Name);
             }
-            return "CAST(" + nombre + "(" + (funcion.Distinct ? "DISTINCT " : "") +
+            return "CAST(COUNT(" +
                 string.Join(", ", funcion.Arguments.Select(a => Escalar(a).Sql)) + ") AS " + TipoPg(funcion.ResultType) + ")";
         }
 
@@ -400,26 +377,10 @@ namespace PostgreSqlEF6
                 case DbExpressionKind.IsNull:
                     var argumento = ((DbIsNullExpression)expresion).Argument;
                     return "(" + string.Join(" AND ", Hojas(Escalar(argumento)).Select(h => h + " IS NULL")) + ")";
-                case DbExpressionKind.Plus:
-                    var aritmetica = (DbArithmeticExpression)expresion;
-                    var tipo = (PrimitiveType)expresion.ResultType.EdmType;
-                    return "(" + string.Join(tipo.PrimitiveTypeKind == PrimitiveTypeKind.String ? " || " : " + ", aritmetica.Arguments.Select(Sql)) + ")";
-                case DbExpressionKind.Minus:
-                    return "(" + string.Join(" - ", ((DbArithmeticExpression)expresion).Arguments.Select(Sql)) + ")";
-                case DbExpressionKind.Multiply:
-                    return "(" + string.Join(" * ", ((DbArithmeticExpression)expresion).Arguments.Select(Sql)) + ")";
-                case DbExpressionKind.Divide:
-                    return "(" + string.Join(" / ", ((DbArithmeticExpression)expresion).Arguments.Select(Sql)) + ")";
-                case DbExpressionKind.Modulo:
-                    return "(" + string.Join(" % ", ((DbArithmeticExpression)expresion).Arguments.Select(Sql)) + ")";
-                case DbExpressionKind.UnaryMinus:
-                    return "(-" + Sql(((DbArithmeticExpression)expresion).Arguments[0]) + ")";
                 case DbExpressionKind.Case:
                     var caso = (DbCaseExpression)expresion;
                     return "(CASE" + string.Concat(caso.When.Select((w, i) => " WHEN " + Sql(w) + " THEN " + Sql(caso.Then[i]))) +
                         " ELSE " + Sql(caso.Else) + " END)";
-                case DbExpressionKind.Cast:
-                    return "CAST(" + Sql(((DbCastExpression)expresion).Argument) + " AS " + TipoPg(expresion.ResultType) + ")";
                 case DbExpressionKind.Like:
                     var like = (DbLikeExpression)expresion;
                     return "(" + Sql(like.Argument) + " LIKE " + Sql(like.Pattern) +
@@ -429,10 +390,6 @@ namespace PostgreSqlEF6
                 case DbExpressionKind.IsEmpty:
                     Valor forma;
                     return "(NOT EXISTS (" + Relacion(((DbIsEmptyExpression)expresion).Argument, out forma) + "))";
-                case DbExpressionKind.Element:
-                    string alias;
-                    var origen = Subconsulta(((DbElementExpression)expresion).Argument, out alias, out forma);
-                    return "(SELECT " + Hojas(Referencia(forma, alias)).Single() + " FROM " + origen + ")";
                 default:
                     throw new NotSupportedException("PostgreSqlEF6: expresión no admitida: " + expresion.ExpressionKind);
             }
@@ -453,8 +410,6 @@ namespace PostgreSqlEF6
                 {
                     case "Concat":
                         return "(" + string.Join(" || ", argumentos) + ")";
-                    case "Contains":
-                        return "(strpos(" + argumentos[0] + ", " + argumentos[1] + ") > 0)";
                 }
             }
             throw new NotSupportedException("PostgreSqlEF6: función no admitida: " + funcion.Function.FullName);
@@ -469,10 +424,7 @@ namespace PostgreSqlEF6
             {
                 case TypeCode.Boolean:
                     return (bool)valor ? "TRUE" : "FALSE";
-                case TypeCode.Byte:
-                case TypeCode.Int16:
                 case TypeCode.Int32:
-                case TypeCode.Int64:
                     return "CAST(" + Convert.ToString(valor, CultureInfo.InvariantCulture) + " AS " + TipoPg(tipo) + ")";
                 case TypeCode.Double:
                     return "CAST(" + ((double)valor).ToString("R", CultureInfo.InvariantCulture) + " AS float8)";
@@ -492,10 +444,7 @@ namespace PostgreSqlEF6
             switch (((PrimitiveType)tipo.EdmType).PrimitiveTypeKind)
             {
                 case PrimitiveTypeKind.Boolean: return NpgsqlDbType.Boolean;
-                case PrimitiveTypeKind.Byte:
-                case PrimitiveTypeKind.Int16: return NpgsqlDbType.Smallint;
                 case PrimitiveTypeKind.Int32: return NpgsqlDbType.Integer;
-                case PrimitiveTypeKind.Int64: return NpgsqlDbType.Bigint;
                 case PrimitiveTypeKind.Double: return NpgsqlDbType.Double;
                 case PrimitiveTypeKind.String: return NpgsqlDbType.Text;
                 case PrimitiveTypeKind.DateTime: return NpgsqlDbType.Timestamp;
@@ -509,9 +458,7 @@ namespace PostgreSqlEF6
             switch (TipoNpgsql(tipo))
             {
                 case NpgsqlDbType.Boolean: return "bool";
-                case NpgsqlDbType.Smallint: return "int2";
                 case NpgsqlDbType.Integer: return "int4";
-                case NpgsqlDbType.Bigint: return "int8";
                 case NpgsqlDbType.Double: return "float8";
                 case NpgsqlDbType.Text: return "text";
                 case NpgsqlDbType.Timestamp: return "timestamp";
