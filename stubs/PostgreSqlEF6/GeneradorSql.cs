@@ -88,11 +88,19 @@ namespace PostgreSqlEF6
         private string LigarDestino(DbExpressionBinding destino)
         {
             var conjunto = ((DbScanExpression)destino.Expression).Target;
-            variables[destino.VariableName] = new Valor
-            {
-                Campos = conjunto.ElementType.Members.Select(m => new KeyValuePair<string, Valor>(m.Name, new Valor { Sql = Identificador(m.Name) })).ToList()
-            };
+            variables[destino.VariableName] = Columnas(conjunto, Identificador);
             return Tabla(conjunto);
+        }
+
+        /// <summary>
+        /// Registro con un campo por columna de la tabla, escrito como diga columna
+        /// </summary>
+        private static Valor Columnas(EntitySetBase conjunto, Func<string, string> columna)
+        {
+            return new Valor
+            {
+                Campos = conjunto.ElementType.Members.Select(m => new KeyValuePair<string, Valor>(m.Name, new Valor { Sql = columna(m.Name) })).ToList()
+            };
         }
 
         private string Devolviendo(DbExpression devolucion)
@@ -118,25 +126,18 @@ namespace PostgreSqlEF6
             {
                 case DbExpressionKind.Scan:
                     var conjunto = ((DbScanExpression)expresion).Target;
-                    forma = new Valor
-                    {
-                        Campos = conjunto.ElementType.Members.Select(m => new KeyValuePair<string, Valor>(m.Name, new Valor { Sql = m.Name })).ToList()
-                    };
+                    forma = Columnas(conjunto, nombre => nombre);
                     return "SELECT * FROM " + Tabla(conjunto);
 
                 case DbExpressionKind.NewInstance:
-                    var filas = ((DbNewInstanceExpression)expresion).Arguments.Select(a =>
+                    var elementos = ((DbNewInstanceExpression)expresion).Arguments;
+                    if (elementos.Count != 1)
                     {
-                        var columnasFila = new List<string>();
-                        var formaFila = Aplanar(Escalar(a), columnasFila);
-                        return new KeyValuePair<Valor, string>(formaFila, "SELECT " + string.Join(", ", columnasFila));
-                    }).ToList();
-                    if (filas.Count != 1)
-                    {
-                        throw new NotSupportedException("PostgreSqlEF6: colección de " + filas.Count + " elementos");
+                        throw new NotSupportedException("PostgreSqlEF6: colección de " + elementos.Count + " elementos");
                     }
-                    forma = filas[0].Key;
-                    return filas[0].Value;
+                    columnas = new List<string>();
+                    forma = Aplanar(Escalar(elementos[0]), columnas);
+                    return "SELECT " + string.Join(", ", columnas);
 
                 case DbExpressionKind.Filter:
                     var filtro = (DbFilterExpression)expresion;
@@ -179,19 +180,12 @@ namespace PostgreSqlEF6
 
                 case DbExpressionKind.UnionAll:
                     var binaria = (DbBinaryExpression)expresion;
-                    Valor formaDerecha;
                     string izquierda = Subconsulta(binaria.Left, out alias, out forma);
-                    string derecha = Subconsulta(binaria.Right, out alias2, out formaDerecha);
-                    var hojasIzquierda = Hojas(forma).ToList();
-                    var nombres = hojasIzquierda.Select(h => NuevoNombre()).ToList();
-                    var posicion = 0;
-                    var formaResultado = Renombrar(forma, nombres, ref posicion);
-                    var sql = "SELECT " + string.Join(", ", hojasIzquierda.Select((h, i) => alias + "." + Identificador(h) + " AS " + Identificador(nombres[i]))) +
-                        " FROM " + izquierda +
-                        " UNION ALL " +
-                        "SELECT " + string.Join(", ", Hojas(formaDerecha).Select(h => alias2 + "." + Identificador(h))) + " FROM " + derecha;
-                    forma = formaResultado;
-                    return sql;
+                    string derecha = Subconsulta(binaria.Right, out alias2, out forma2);
+                    columnas = new List<string>();
+                    forma = Aplanar(Referencia(forma, alias), columnas);
+                    return "SELECT " + string.Join(", ", columnas) + " FROM " + izquierda + " UNION ALL " +
+                        "SELECT " + string.Join(", ", Hojas(Referencia(forma2, alias2))) + " FROM " + derecha;
 
                 case DbExpressionKind.GroupBy:
                     var agrupacion = (DbGroupByExpression)expresion;
@@ -248,21 +242,12 @@ namespace PostgreSqlEF6
         private string Agregado(DbAggregate agregado)
         {
             var funcion = agregado as DbFunctionAggregate;
-            if (funcion == null || funcion.Function.NamespaceName != "Edm")
+            if (funcion == null || funcion.Function.FullName != "Edm.Count" || funcion.Distinct)
             {
                 throw new NotSupportedException("PostgreSqlEF6: agregado no admitido");
             }
-            if (funcion.Function.Name != "Count" || funcion.Distinct)
-            {
-                throw new NotSupportedException("PostgreSqlEF6: agregado no admitido: " + funcion.Function.Name);
-            }
             return "CAST(COUNT(" +
                 string.Join(", ", funcion.Arguments.Select(a => Escalar(a).Sql)) + ") AS " + TipoPg(funcion.ResultType) + ")";
-        }
-
-        private string NuevoNombre()
-        {
-            return "c" + (++contador);
         }
 
         /// <summary>
@@ -272,7 +257,7 @@ namespace PostgreSqlEF6
         {
             if (valor.Campos == null)
             {
-                var nombre = NuevoNombre();
+                var nombre = "c" + (++contador);
                 columnas.Add(valor.Sql + " AS " + Identificador(nombre));
                 return new Valor { Sql = nombre };
             }
@@ -282,20 +267,6 @@ namespace PostgreSqlEF6
         private static IEnumerable<string> Hojas(Valor forma)
         {
             return forma.Campos == null ? new[] { forma.Sql } : forma.Campos.SelectMany(c => Hojas(c.Value));
-        }
-
-        private static Valor Renombrar(Valor forma, List<string> nombres, ref int posicion)
-        {
-            if (forma.Campos == null)
-            {
-                return new Valor { Sql = nombres[posicion++] };
-            }
-            var campos = new List<KeyValuePair<string, Valor>>();
-            foreach (var campo in forma.Campos)
-            {
-                campos.Add(new KeyValuePair<string, Valor>(campo.Key, Renombrar(campo.Value, nombres, ref posicion)));
-            }
-            return new Valor { Campos = campos };
         }
 
         private static Valor Referencia(Valor forma, string alias)
@@ -354,8 +325,7 @@ namespace PostgreSqlEF6
                     return "@" + ((DbParameterReferenceExpression)expresion).ParameterName;
                 case DbExpressionKind.VariableReference:
                 case DbExpressionKind.Property:
-                    var propiedad = expresion as DbPropertyExpression;
-                    return propiedad != null ? Registro(propiedad.Instance).Campo(propiedad.Property.Name).Sql : Registro(expresion).Sql;
+                    return Registro(expresion).Sql;
                 case DbExpressionKind.Equals:
                     return Binaria(expresion, " = ");
                 case DbExpressionKind.NotEquals:
