@@ -288,7 +288,7 @@ namespace SYSADEX.PortalEmpleo.Tests
 
                 Assert.Equal(new[] { "Camarero zarzuela", "Otra zarzuela", "Programador zarzuela" }, buscar("zarzuela", null, null, null, null, null));
                 Assert.Equal(new[] { "Camarero zarzuela", "Cocinero", "Programador zarzuela" }, buscar(null, empresa.UsuarioId, null, null, null, null));
-                Assert.Equal(new[] { "Camarero zarzuela", "Cocinero" }, buscar("Camarero Cocinero", empresa.UsuarioId, null, null, null, null));
+                Assert.Equal(new[] { "Camarero zarzuela", "Cocinero" }, buscar("camarero Cocinero", empresa.UsuarioId, null, null, null, null));
                 Assert.Equal(new[] { "Programador zarzuela" }, buscar(null, null, madrid, categoria, null, null));
                 Assert.Equal(new[] { "Cocinero" }, buscar(null, empresa.UsuarioId, null, null, 1100, 2000));
                 Assert.Equal(3, servicio.NumeroOfertasTrabajoFiltraje("zarzuela", null, null, null, null, null, null, null));

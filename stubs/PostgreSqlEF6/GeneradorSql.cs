@@ -352,8 +352,8 @@ namespace PostgreSqlEF6
                     return "(CASE" + string.Concat(caso.When.Select((w, i) => " WHEN " + Sql(w) + " THEN " + Sql(caso.Then[i]))) +
                         " ELSE " + Sql(caso.Else) + " END)";
                 case DbExpressionKind.Like:
-                    var like = (DbLikeExpression)expresion;
-                    return "(" + Sql(like.Argument) + " LIKE " + Sql(like.Pattern) +
+                    var like = (DbLikeExpression)expresion; // sin distinguir mayúsculas, como la intercalación de SQL Server
+                    return "(" + Sql(like.Argument) + " ILIKE " + Sql(like.Pattern) +
                         (like.Escape.ExpressionKind == DbExpressionKind.Null ? "" : " ESCAPE " + Sql(like.Escape)) + ")";
                 case DbExpressionKind.Function:
                     return Funcion((DbFunctionExpression)expresion);
