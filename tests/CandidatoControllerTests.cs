@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Web.Mvc;
 using SYSADEX.PortalEmpleo.Dominio;
 using SYSADEX.PortalEmpleo.Dominio.Servicio;
 using SYSADEX.PortalEmpleo.Dominio.Servicio.Ofertas;
@@ -56,7 +57,7 @@ namespace SYSADEX.PortalEmpleo.Tests
 
             Assert.Equal("Controles/vucExperinciaLaboralCandidato", Candidato(sesion).CargaExperienciaLaboral(0));
             Candidato(sesion).GrabaExperienciaLaboral(new ExperienciaLaboral { UsuarioId = id, DescripcionPuesto = "Camarero" });
-            var experiencia = ((List<ExperienciaLaboral>)Candidato(sesion).ObtenerExperienciasLaborales().Model).Single();
+            var experiencia = ((List<ExperienciaLaboral>)((ViewResult)Candidato(sesion).ObtenerExperienciasLaborales()).Model).Single();
             Candidato(sesion).GrabaExperienciaLaboral(new ExperienciaLaboral { ExperienciaLaboralId = experiencia.ExperienciaLaboralId, UsuarioId = id, DescripcionPuesto = "Jefe de sala" });
             var carga = Candidato(sesion);
             carga.CargaExperienciaLaboral(experiencia.ExperienciaLaboralId);
@@ -67,13 +68,13 @@ namespace SYSADEX.PortalEmpleo.Tests
             Assert.Empty((List<ExperienciaLaboral>)lista.ViewData.Model);
 
             Candidato(sesion).GrabaEstudio(new Estudio { UsuarioId = id, Titulo = "Bachillerato" });
-            var estudio = ((List<Estudio>)Candidato(sesion).ObtenerEstudios().Model).Single();
+            var estudio = ((List<Estudio>)((ViewResult)Candidato(sesion).ObtenerEstudios()).Model).Single();
             Candidato(sesion).GrabaEstudio(new Estudio { EstudioId = estudio.EstudioId, UsuarioId = id, Titulo = "Grado" });
             var estudios = Candidato(sesion);
             Assert.Equal("Controles/vucListaEstudiosCandidato", estudios.AjaxObtenerEstudios());
             Assert.Equal("Grado", ((List<Estudio>)estudios.ViewData.Model).Single().Titulo);
             Candidato(sesion).BorrarEstudio(estudio.EstudioId);
-            Assert.Empty((List<Estudio>)Candidato(sesion).ObtenerEstudios().Model);
+            Assert.Empty((List<Estudio>)((ViewResult)Candidato(sesion).ObtenerEstudios()).Model);
         }
 
         [Fact]
@@ -84,7 +85,7 @@ namespace SYSADEX.PortalEmpleo.Tests
 
             Candidato(sesion).GrabaConocimientoIdioma(new Idioma { UsuarioId = id, Texto = "Francés", NivelEscrito = 1 });
             Candidato(sesion).GrabaConocimientoGeneral(new General { UsuarioId = id, Texto = "Excel", NivelExperiencia = 2 });
-            var conocimientos = (List<Conocimiento>)Candidato(sesion).ObtenConocimientos().Model;
+            var conocimientos = (List<Conocimiento>)((ViewResult)Candidato(sesion).ObtenConocimientos()).Model;
             var idioma = conocimientos.OfType<Idioma>().Single();
             var general = conocimientos.OfType<General>().Single();
 
@@ -104,13 +105,54 @@ namespace SYSADEX.PortalEmpleo.Tests
         }
 
         [Fact]
+        public void DatosDeOtroCandidato_NiSeCambianNiSeBorranNiSeCreanASuNombre()
+        {
+            var duenyo = NuevoCandidato("duenyo1");
+            var otro = NuevoCandidato("otro1");
+            var id = duenyo.UsuarioIdLogueado;
+            Candidato(duenyo).GrabaExperienciaLaboral(new ExperienciaLaboral { UsuarioId = id, DescripcionPuesto = "Propia" });
+            Candidato(duenyo).GrabaEstudio(new Estudio { UsuarioId = id, Titulo = "Propio" });
+            Candidato(duenyo).GrabaConocimientoIdioma(new Idioma { UsuarioId = id, Texto = "Propio" });
+            Candidato(duenyo).GrabaConocimientoGeneral(new General { UsuarioId = id, Texto = "Propio" });
+            int experiencia, estudio, idioma, general;
+            using (var servicio = new CandidatoServicio(Entorno.NuevaUnidad()))
+            {
+                experiencia = servicio.ListarExperienciasLaborales(id).Single().ExperienciaLaboralId;
+                estudio = servicio.ListarEstudios(id).Single().EstudioId;
+                idioma = servicio.ListarConocimientos(id).OfType<Idioma>().Single().ConocimientoId;
+                general = servicio.ListarConocimientos(id).OfType<General>().Single().ConocimientoId;
+            }
+
+            foreach (var sesion in new[] { otro, null })
+            {
+                Candidato(sesion).GrabaExperienciaLaboral(new ExperienciaLaboral { ExperienciaLaboralId = experiencia, UsuarioId = id, DescripcionPuesto = "Ajena" });
+                Candidato(sesion).GrabaEstudio(new Estudio { EstudioId = estudio, UsuarioId = id, Titulo = "Ajeno" });
+                Candidato(sesion).GrabaConocimientoIdioma(new Idioma { ConocimientoId = idioma, UsuarioId = id, Texto = "Ajeno" });
+                Candidato(sesion).GrabaConocimientoGeneral(new General { ConocimientoId = general, UsuarioId = id, Texto = "Ajeno" });
+                Candidato(sesion).BorrarExperienciaLaboral(experiencia);
+                Candidato(sesion).BorrarEstudio(estudio);
+                Candidato(sesion).BorrarConocimiento(idioma);
+            }
+            Candidato(otro).GrabaEstudio(new Estudio { UsuarioId = id, Titulo = "Del otro" });
+            Candidato(null).GrabaEstudio(new Estudio { UsuarioId = id, Titulo = "Anónimo" });
+
+            using (var servicio = new CandidatoServicio(Entorno.NuevaUnidad()))
+            {
+                Assert.Equal("Propia", servicio.ListarExperienciasLaborales(id).Single().DescripcionPuesto);
+                Assert.Equal("Propio", servicio.ListarEstudios(id).Single().Titulo);
+                Assert.Equal(new[] { "Propio", "Propio" }, servicio.ListarConocimientos(id).Select(c => c.Texto));
+                Assert.Equal("Del otro", servicio.ListarEstudios(otro.UsuarioIdLogueado).Single().Titulo);
+            }
+        }
+
+        [Fact]
         public void MiCV_GuardaLaCartaDePresentacionYElFichero()
         {
             var sesion = NuevoCandidato("micv1");
-            var vista = Candidato(sesion).EditMiCV(new Candidato { UsuarioId = sesion.UsuarioIdLogueado, CartaPresentacion = "Me interesa" }, new FicheroPrueba("cv.pdf", "%PDF"));
+            var vista = (ViewResult)Candidato(sesion).EditMiCV(new Candidato { UsuarioId = sesion.UsuarioIdLogueado, CartaPresentacion = "Me interesa" }, new FicheroPrueba("cv.pdf", "%PDF"));
 
             Assert.Equal("~/Views/Candidato/ViewMiCVCandidato.cshtml", vista.ViewName);
-            Assert.Equal("Me interesa", ((Candidato)Candidato(sesion).GetMiCV().Model).CartaPresentacion);
+            Assert.Equal("Me interesa", ((Candidato)((ViewResult)Candidato(sesion).GetMiCV()).Model).CartaPresentacion);
             Assert.Equal("%PDF", File.ReadAllText(Path.Combine(Entorno.CarpetaWeb, "Content/files/candidato/CV", sesion.UsuarioIdLogueado + ".pdf")));
         }
 
@@ -127,6 +169,7 @@ namespace SYSADEX.PortalEmpleo.Tests
             Assert.Equal("~/Views/Candidato/ViewInscripcionesCandidato.cshtml", vista.ViewName);
             Assert.Equal("inscribible1", ((List<DatosOfertaTrabajo>)vista.Model).Single().Empresa.Nombre);
             Assert.Equal(oferta.OfertaTrabajoId, Candidato(sesion).ObtenerOfertaTrabajo(oferta.OfertaTrabajoId).RouteValues["idOferta"]);
+            Assert.NotEmpty(typeof(CandidatoController).GetMethod("InscribirseAOferta").GetCustomAttributes(typeof(HttpPostAttribute), false));
         }
 
         [Fact]
@@ -140,9 +183,11 @@ namespace SYSADEX.PortalEmpleo.Tests
             Assert.Equal("", general.CargaConocimientoGeneral(null));
             Assert.Equal("http://localhost/Candidato/ObtenConocimientos", ((ContextoPrueba)general.HttpContext).Respuesta.Redireccion);
 
-            Assert.Null(Candidato(null).ObtenerExperienciasLaborales());
-            Assert.Null(Candidato(null).ObtenerEstudios());
-            Assert.Null(Candidato(null).ObtenConocimientos());
+            foreach (var resultado in new ActionResult[] { Candidato(null).ObtenerExperienciasLaborales(), Candidato(null).ObtenerEstudios(), Candidato(null).ObtenConocimientos(), Candidato(null).GetMiCV(), Candidato(null).EditMiCV(new Candidato(), null) })
+            {
+                Assert.Equal("Home", ((RedirectToRouteResult)resultado).RouteValues["controller"]);
+            }
+            Assert.Equal(new[] { "", "", "", "" }, new[] { Candidato(null).CargaExperienciaLaboral(0), Candidato(null).CargaEstudio(0), Candidato(null).CargaIdioma(0), Candidato(null).CargaConocimientoGeneral(0) });
             Assert.Equal("", Candidato(null).AjaxObtenerExperienciasLaborales());
             Assert.Equal("", Candidato(null).AjaxObtenerEstudios());
             Assert.Equal("", Candidato(null).AjaxConocimientos());

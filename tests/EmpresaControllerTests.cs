@@ -38,10 +38,10 @@ namespace SYSADEX.PortalEmpleo.Tests
         public void DatosEmpresa_SeGuardanConElLogo()
         {
             var sesion = NuevaEmpresa("datosempresa1");
-            var vista = Empresa(sesion).GuardarDatosEmpresa(new Empresa { UsuarioId = sesion.UsuarioIdLogueado, Nombre = "Datos SL", CifEmpresa = "B1", PersonaContacto = "Eva" }, new FicheroPrueba("logo.gif", "logo"));
+            var vista = (ViewResult)Empresa(sesion).GuardarDatosEmpresa(new Empresa { UsuarioId = sesion.UsuarioIdLogueado, Nombre = "Datos SL", CifEmpresa = "B1", PersonaContacto = "Eva" }, new FicheroPrueba("logo.gif", "logo"));
 
             Assert.Equal("logo", File.ReadAllText(Path.Combine(Entorno.CarpetaWeb, "Content/files/empresa/fotos", (string)vista.ViewBag.NombreFichero)));
-            var empresa = (Empresa)Empresa(sesion).ObtenerDatosEmpresa().Model;
+            var empresa = (Empresa)((ViewResult)Empresa(sesion).ObtenerDatosEmpresa()).Model;
             Assert.Equal("Datos SL", empresa.Nombre);
             Assert.Equal("Eva", empresa.PersonaContacto);
         }
@@ -54,7 +54,7 @@ namespace SYSADEX.PortalEmpleo.Tests
             Assert.Equal("~/Views/Oferta/ViewOfertaTrabajoEmpresa.cshtml", Oferta(sesion).ObtenerOferta(0).ViewName);
 
             Oferta(sesion).GrabarOferta(new OfertaTrabajo { Titulo = "Publicada", SueldoMin = 1000 });
-            var oferta = ((List<OfertaTrabajo>)Empresa(sesion).ObtenerOfertasPublicadas().Model).Single();
+            var oferta = ((List<OfertaTrabajo>)((ViewResult)Empresa(sesion).ObtenerOfertasPublicadas()).Model).Single();
             Assert.Equal("Publicada", oferta.Titulo);
 
             Oferta(sesion).GrabarOferta(new OfertaTrabajo { OfertaTrabajoId = oferta.OfertaTrabajoId, Titulo = "Cambiada", SueldoMin = 1200 });
@@ -63,7 +63,7 @@ namespace SYSADEX.PortalEmpleo.Tests
             Assert.Equal("Cambiada", ((OfertaTrabajo)cambiada.Model).Titulo);
 
             Empresa(sesion).CancelarOfertaPublicada(oferta.OfertaTrabajoId);
-            var lista = Empresa(sesion).ObtenerOfertasPublicadas();
+            var lista = (ViewResult)Empresa(sesion).ObtenerOfertasPublicadas();
             Assert.False(((List<OfertaTrabajo>)lista.Model).Single().EstaActiva);
             Assert.Equal(1, (int)lista.ViewBag.TotalRegistros);
         }
@@ -76,6 +76,45 @@ namespace SYSADEX.PortalEmpleo.Tests
             var otra = NuevaEmpresa("ajena2");
 
             Assert.Equal("~/Views/Oferta/ViewOfertaTrabajo.cshtml", Oferta(otra).ObtenerOferta(oferta.OfertaTrabajoId).ViewName);
+        }
+
+        [Fact]
+        public void DatosDeOtraEmpresa_NiSeVenNiSeCambian()
+        {
+            var oferta = new OfertaTrabajo { Titulo = "Propia" };
+            var duenya = NuevaEmpresa("duenya1", oferta);
+            var otra = NuevaEmpresa("duenya2");
+            Mvc.Preparar(new CandidatoController(), HomeOfertaControllerTests.Sesion(ServiciosTests.CreaCandidato("duenya3"), TipoUsuario.Candidato)).InscribirseAOferta(oferta.OfertaTrabajoId);
+            Empresa(duenya).GrabarTestOferta(Formulario("TestOfertaId", "0", "UsuarioId", duenya.UsuarioIdLogueado.ToString(), "Descripcion", "Propio"));
+            var test = ((List<TestOferta>)((ViewResult)Empresa(duenya).ListarTests()).Model).Single();
+            Oferta(duenya).AsociaTestAOferta(oferta.OfertaTrabajoId, test.TestOfertaId);
+            var inscripcion = ((List<InscripcionCandidato>)Oferta(duenya).ObtenerInscritosOferta(oferta.OfertaTrabajoId).Model).Single();
+
+            Assert.Empty((List<InscripcionCandidato>)Oferta(otra).ObtenerInscritosOferta(oferta.OfertaTrabajoId).Model);
+            Empresa(otra).CancelarOfertaPublicada(oferta.OfertaTrabajoId);
+            Empresa(otra).DescartarInscripcionCandidato(inscripcion.InscripcionId, true);
+            Empresa(otra).GrabarTestOferta(Formulario("TestOfertaId", test.TestOfertaId.ToString(), "UsuarioId", otra.UsuarioIdLogueado.ToString(), "Descripcion", "Ajeno"));
+            Empresa(otra).CancelaTestOferta(test.TestOfertaId);
+            Oferta(otra).GrabarOferta(new OfertaTrabajo { OfertaTrabajoId = oferta.OfertaTrabajoId, Titulo = "Ajena" });
+            Oferta(otra).AsociaTestAOferta(oferta.OfertaTrabajoId, 0);
+
+            var propia = (OfertaTrabajo)Oferta(duenya).ObtenerOferta(oferta.OfertaTrabajoId).Model;
+            Assert.Equal("Propia", propia.Titulo);
+            Assert.True(propia.EstaActiva);
+            Assert.Equal(duenya.UsuarioIdLogueado, propia.EmpresaId);
+            Assert.Equal(test.TestOfertaId, propia.TestOferta.Single().TestOfertaId);
+            Assert.Equal((int)EstadoInscripcionOfertaEnum.EnProcesoRevision, propia.InscripcionesCandidatos.Single().EstadoInscripcionOferta);
+            Assert.Equal("Propio", ((TestOferta)Empresa(duenya).EditarTestOferta(test.TestOfertaId).Model).Descripcion);
+            Assert.NotEmpty(typeof(EmpresaController).GetMethod("CancelaTestOferta").GetCustomAttributes(typeof(HttpPostAttribute), false));
+        }
+
+        [Fact]
+        public void SinSesion_LasPantallasVuelvenAlInicio()
+        {
+            foreach (var resultado in new ActionResult[] { Empresa(null).ObtenerDatosEmpresa(), Empresa(null).GuardarDatosEmpresa(new Empresa(), null), Empresa(null).ObtenerOfertasPublicadas(), Empresa(null).ListarTests() })
+            {
+                Assert.Equal("Home", ((RedirectToRouteResult)resultado).RouteValues["controller"]);
+            }
         }
 
         [Fact]
@@ -110,8 +149,8 @@ namespace SYSADEX.PortalEmpleo.Tests
             var otra = NuevaEmpresa("testempresa2");
 
             Empresa(sesion).GrabarTestOferta(Formulario("TestOfertaId", "0", "UsuarioId", otra.UsuarioIdLogueado.ToString(), "Descripcion", "Test .NET", "preguntaTestM1", "¿Qué es MVC?"));
-            var test = ((List<TestOferta>)Empresa(sesion).ListarTests().Model).Single();
-            Assert.Empty((List<TestOferta>)Empresa(otra).ListarTests().Model);
+            var test = ((List<TestOferta>)((ViewResult)Empresa(sesion).ListarTests()).Model).Single();
+            Assert.Empty((List<TestOferta>)((ViewResult)Empresa(otra).ListarTests()).Model);
             var pregunta = ((TestOferta)Empresa(sesion).EditarTestOferta(test.TestOfertaId).Model).PreguntasTestOferta.Single();
 
             Empresa(sesion).GrabarTestOferta(Formulario("TestOfertaId", test.TestOfertaId.ToString(), "UsuarioId", sesion.UsuarioIdLogueado.ToString(), "Descripcion", "Test .NET 2",
@@ -126,7 +165,7 @@ namespace SYSADEX.PortalEmpleo.Tests
             Assert.Single((List<TestOferta>)asociado.ViewBag.ListaTestOfertas);
 
             Assert.Equal("ListarTests", Empresa(sesion).CancelaTestOferta(test.TestOfertaId).RouteValues["action"]);
-            Assert.Empty((List<TestOferta>)Empresa(sesion).ListarTests().Model);
+            Assert.Empty((List<TestOferta>)((ViewResult)Empresa(sesion).ListarTests()).Model);
             Assert.Equal(0, (int)Oferta(sesion).ObtenerTestOferta(oferta.OfertaTrabajoId).ViewBag.IndexTestOferta);
         }
     }

@@ -176,6 +176,20 @@ namespace SYSADEX.PortalEmpleo.Tests
     public class RespuestaPrueba : HttpResponseBase
     {
         public string Redireccion;
+        public string Texto = "";
+
+        public override void Write(string s)
+        {
+            Texto += s;
+        }
+
+        /// <summary>
+        /// Como en ASP.NET, End corta la acción en curso
+        /// </summary>
+        public override void End()
+        {
+            throw new OperationCanceledException("Response.End");
+        }
 
         public override void Redirect(string url)
         {

@@ -4,6 +4,7 @@ using System.Data.Entity;
 using System.Linq;
 using SYSADEX.PortalEmpleo.Dominio;
 using SYSADEX.PortalEmpleo.Dominio.Servicio;
+using SYSADEX.PortalEmpleo.Dominio.Servicio.Utiles;
 using Xunit;
 
 namespace SYSADEX.PortalEmpleo.Tests
@@ -15,7 +16,7 @@ namespace SYSADEX.PortalEmpleo.Tests
         {
             using (var servicio = new EmpresaServicio(Entorno.NuevaUnidad()))
             {
-                var empresa = new Empresa { Nombre = nombre, NombreUsuario = nombre, Email = nombre + "@correo.example", Clave = "clave" };
+                var empresa = new Empresa { Nombre = nombre, NombreUsuario = nombre, Email = nombre + "@correo.example", Clave = Util.CalculaHashClave("clave") };
                 foreach (var oferta in ofertas) empresa.OfertasPublicadas.Add(oferta);
                 servicio.Anyadir(empresa);
                 servicio.GuardarCambios();
@@ -27,7 +28,7 @@ namespace SYSADEX.PortalEmpleo.Tests
         {
             using (var servicio = new CandidatoServicio(Entorno.NuevaUnidad()))
             {
-                var candidato = new Candidato { NombreUsuario = nombre, Email = nombre + "@correo.example", Clave = "clave" };
+                var candidato = new Candidato { NombreUsuario = nombre, Email = nombre + "@correo.example", Clave = Util.CalculaHashClave("clave") };
                 servicio.Anyadir(candidato);
                 servicio.GuardarCambios();
                 return candidato;
@@ -146,6 +147,7 @@ namespace SYSADEX.PortalEmpleo.Tests
                 Assert.False(servicio.CompruebaLoginCandidato("cv1@correo.example", "otra"));
                 var nueva = servicio.GeneraPasswordAleatorio(candidato.UsuarioId);
                 servicio.GuardarCambios();
+                Assert.NotEqual(nueva, servicio.Obtener(candidato.UsuarioId).Clave);
                 Assert.True(servicio.CompruebaLoginCandidato("cv1@correo.example", nueva));
             }
             using (var servicio = new CandidatoServicio(Entorno.NuevaUnidad()))
@@ -201,6 +203,8 @@ namespace SYSADEX.PortalEmpleo.Tests
                 }
                 servicio.GuardarCambios();
                 Assert.Equal(3, servicio.TotalOfertasPublicadas(empresa.UsuarioId));
+                Assert.True(servicio.CompruebaLoginCandidato("ofertas1@correo.example", "clave"));
+                Assert.False(servicio.CompruebaLoginCandidato("ofertas1@correo.example", "otra"));
                 Assert.Single(servicio.ListarOfertasPublicadas(empresa.UsuarioId, 2, 2));
             }
             int idOferta;
@@ -291,6 +295,9 @@ namespace SYSADEX.PortalEmpleo.Tests
                 Assert.Equal(new[] { "Camarero zarzuela", "Cocinero" }, buscar("camarero Cocinero", empresa.UsuarioId, null, null, null, null));
                 Assert.Equal(new[] { "Programador zarzuela" }, buscar(null, null, madrid, categoria, null, null));
                 Assert.Equal(new[] { "Cocinero" }, buscar(null, empresa.UsuarioId, null, null, 1100, 2000));
+                Assert.Equal(new[] { "Cocinero" }, buscar(" Cocinero  ", empresa.UsuarioId, null, null, null, null));
+                Assert.Equal(3, servicio.NumeroOfertasTrabajoFiltraje("zarzuela  ", null, null, null, null, null, null, null));
+                Assert.Equal(3, servicio.NumeroOfertasTrabajoFiltraje("  ", empresa.UsuarioId, null, null, null, null, null, null));
                 Assert.Equal(3, servicio.NumeroOfertasTrabajoFiltraje("zarzuela", null, null, null, null, null, null, null));
                 Assert.Equal(1, servicio.NumeroOfertasTrabajoFiltraje(null, empresa.UsuarioId, null, null, null, null, 10000, null));
 

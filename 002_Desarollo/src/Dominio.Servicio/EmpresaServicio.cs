@@ -51,7 +51,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
 
 		public bool CompruebaLoginCandidato(string email, string contrasenya)
 		{
-			return query.Where(p => p.Email == email && p.Clave == contrasenya).Any();
+			return query.Where(p => p.Email == email).AsEnumerable().Any(p => Utiles.Util.CompruebaClave(contrasenya, p.Clave));
 		}
 
 		public string GeneraPasswordAleatorio(int idEmpresa)
@@ -62,7 +62,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
 			password = Utiles.Util.GeneraStringAleatorio();
 			empresa = query.Where(p => p.UsuarioId == idEmpresa).FirstOrDefault();
 
-			empresa.Clave = password;
+			empresa.Clave = Utiles.Util.CalculaHashClave(password);
 
 			return password;
 		}

@@ -37,7 +37,9 @@ namespace SYSADEX.PortalEmpleo.UI.Web
         }
         protected void Application_OnEnd()
         {
-            Session.RemoveAll();
+            // Al terminar la aplicación no hay petición ni sesión: la propiedad Session lanzaría una excepción
+            if (Context != null && Context.Session != null)
+                Context.Session.RemoveAll();
         }
     }
 }

@@ -73,7 +73,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         /// <param name="contrasenya">contraseña del usuario</param>
         public bool CompruebaLoginCandidato(string email, string contrasenya)
         {
-            return query.Any(p => p.Email == email && p.Clave == contrasenya);
+            return query.Where(p => p.Email == email).AsEnumerable().Any(p => Util.CompruebaClave(contrasenya, p.Clave));
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
             string nuevapass = Util.GeneraStringAleatorio();
             Candidato candidato = query.Where(p => p.UsuarioId == idCandidato).FirstOrDefault();
 
-            candidato.Clave = nuevapass;
+            candidato.Clave = Util.CalculaHashClave(nuevapass);
 
             return nuevapass;
         }
@@ -398,6 +398,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         /// <returns>Candidato con su vida laboral completa</returns>
         public Candidato ObtenerCVCompleto(int idCandidato)
         {
+            bool cargaDiferida = unidadTrabajo.ContextoDA.Configuration.LazyLoadingEnabled;
             unidadTrabajo.ContextoDA.Configuration.LazyLoadingEnabled = false;
 
             Candidato candidato = query.Include(p => p.Certificados).
@@ -409,7 +410,8 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
                     Include(p => p.Pais).
                     Include(p => p.RespuestasTestsOfertas).
                     Where(m => m.UsuarioId == idCandidato).FirstOrDefault();
-                
+
+            unidadTrabajo.ContextoDA.Configuration.LazyLoadingEnabled = cargaDiferida;
             return candidato;
         }
 

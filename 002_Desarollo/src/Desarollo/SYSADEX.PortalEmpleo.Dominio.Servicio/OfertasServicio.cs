@@ -37,10 +37,10 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
             var contexto = ((System.Data.Entity.Infrastructure.IObjectContextAdapter)this.unidadTrabajo.ContextoDA).ObjectContext;
             StringBuilder sbQuery = new StringBuilder();
             sbQuery.Append("SELECT VALUE ofertas FROM ContextoDA.OfertasTrabajo AS ofertas WHERE ofertas.EstaActiva = true");
-            if (!String.IsNullOrEmpty(palabrasClave))
+            if (!String.IsNullOrWhiteSpace(palabrasClave))
             {
                 sbQuery.Append(" AND (");
-                var arrayPalabra = palabrasClave.Split(' ');
+                var arrayPalabra = palabrasClave.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 string palabrasTemporal = "";
                 int numPalabra = 0;
                 foreach (var palabra in arrayPalabra)
@@ -79,10 +79,10 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
             }
             consulta.Parameters.Add(new ObjectParameter("indice", indice));
             consulta.Parameters.Add(new ObjectParameter("numResults", numeroResultados));
-            if (!String.IsNullOrEmpty(palabrasClave))
+            if (!String.IsNullOrWhiteSpace(palabrasClave))
             {
                 int numPalabra = 0;
-                var arrayPalabra = palabrasClave.Split(' ');
+                var arrayPalabra = palabrasClave.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var palabra in arrayPalabra)
                 {                    
                     consulta.Parameters.Add(new ObjectParameter("palabra" + numPalabra, palabra));
@@ -112,10 +112,10 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
             var contexto = ((System.Data.Entity.Infrastructure.IObjectContextAdapter)this.unidadTrabajo.ContextoDA).ObjectContext;
             StringBuilder sbQuery = new StringBuilder();
             sbQuery.Append("SELECT VALUE COUNT(ofertas.OfertaTrabajoId) FROM ContextoDA.OfertasTrabajo AS ofertas WHERE ofertas.EstaActiva = true");
-            if (!String.IsNullOrEmpty(palabrasClave))
+            if (!String.IsNullOrWhiteSpace(palabrasClave))
             {
                 sbQuery.Append(" AND (");
-                var arrayPalabra = palabrasClave.Split(' ');
+                var arrayPalabra = palabrasClave.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 string palabrasTemporal = "";
                 int numPalabra = 0;
                 foreach (var palabra in arrayPalabra)
@@ -144,10 +144,10 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
 
             var consulta = contexto.CreateQuery<int>(sbQuery.ToString());
             
-            if (!String.IsNullOrEmpty(palabrasClave))
+            if (!String.IsNullOrWhiteSpace(palabrasClave))
             {
                 int numPalabra = 0;
-                var arrayPalabra = palabrasClave.Split(' ');
+                var arrayPalabra = palabrasClave.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var palabra in arrayPalabra)
                 {
                     consulta.Parameters.Add(new ObjectParameter("palabra" + numPalabra, palabra));

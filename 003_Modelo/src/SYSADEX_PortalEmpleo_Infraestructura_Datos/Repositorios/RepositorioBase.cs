@@ -41,15 +41,7 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Repositorios
         /// </summary>
         public T Primer(Expression<Func<T, bool>> predicate)
         {
-            try
-            {
-
-                return contexto.Set<T>().Where(predicate).FirstOrDefault();
-            }
-            catch (Exception)
-            {
-                return null;
-            }
+            return contexto.Set<T>().Where(predicate).FirstOrDefault();
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Configuration;
 using System.Data.Entity;
+using System.Linq;
 using System.Web;
 using System.Web.Mvc;
 using SYSADEX.PortalEmpleo.Dominio;
@@ -101,7 +102,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpGet]
-        public ViewResult ObtenerExperienciasLaborales()
+        public ActionResult ObtenerExperienciasLaborales()
         {
 
             MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
@@ -116,8 +117,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             }
             else
             {
-                this.RedirectToAction("Index", "Home", new { Controller = "Home" });
-                return null;
+                return this.RedirectToAction("Index", "Home", new { Controller = "Home" });
             }
         }
 
@@ -147,6 +147,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         {
             ExperienciaLaboral experiencia = new ExperienciaLaboral();
             MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
+            if (usuarioLogueado == null)
+                return "";
             if (idExperiencia > 0)
             {
                 using (this.servicioCandidato)
@@ -162,6 +164,10 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         [HttpPost]
         public void GrabaExperienciaLaboral(ExperienciaLaboral experiencia)
         {
+            MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
+            if (usuarioLogueado == null)
+                return;
+            experiencia.UsuarioId = usuarioLogueado.UsuarioIdLogueado;
             if (experiencia.ExperienciaLaboralId == 0)
             {
                 using (this.servicioCandidato)
@@ -170,7 +176,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     this.servicioCandidato.GuardarCambios();
                 }
             }
-            else
+            else if (this.unidadTrabajo.ExperienciasLaboralesCandidatos.Query().Any(p => p.ExperienciaLaboralId == experiencia.ExperienciaLaboralId && p.UsuarioId == experiencia.UsuarioId))
             {
                 using (this.servicioCandidato)
                 {
@@ -183,17 +189,22 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         [HttpPost]
         public void BorrarExperienciaLaboral(int idExperiencia)
         {
+            MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
             using (this.servicioCandidato)
             {
+                if (usuarioLogueado == null || !this.unidadTrabajo.ExperienciasLaboralesCandidatos.Query().Any(p => p.ExperienciaLaboralId == idExperiencia && p.UsuarioId == usuarioLogueado.UsuarioIdLogueado))
+                    return;
                 this.servicioCandidato.EliminaExperienciaLaboral(new ExperienciaLaboral { ExperienciaLaboralId = idExperiencia });
                 this.servicioCandidato.GuardarCambios();
             }
         }
 
         [HttpGet]
-        public ViewResult GetMiCV()
+        public ActionResult GetMiCV()
         {
             MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
+            if (usuarioLogueado == null)
+                return this.RedirectToAction("Index", "Home", new { Controller = "Home" });
             Candidato miCandidato = new Candidato();
             using (this.servicioCandidato)
             {
@@ -203,9 +214,11 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             return View("~/Views/Candidato/ViewMiCVCandidato.cshtml", miCandidato);
         }
         [HttpPost]
-        public ViewResult EditMiCV(Candidato candidato,HttpPostedFileBase fileCV)
+        public ActionResult EditMiCV(Candidato candidato,HttpPostedFileBase fileCV)
         {
             MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
+            if (usuarioLogueado == null)
+                return this.RedirectToAction("Index", "Home", new { Controller = "Home" });
             Candidato miCandidato = new Candidato();
             using (this.servicioCandidato)
             {
@@ -233,7 +246,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         /// </summary>
         /// <returns></returns>
         [HttpGet]
-        public ViewResult ObtenerEstudios()
+        public ActionResult ObtenerEstudios()
         {
             MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
             if (usuarioLogueado != null)
@@ -247,8 +260,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             }
             else
             {
-                this.RedirectToAction("Index", "Home", new { Controller = "Home" });
-                return null;
+                return this.RedirectToAction("Index", "Home", new { Controller = "Home" });
             }
         }
 
@@ -275,6 +287,10 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         [HttpPost]
         public void GrabaEstudio(Estudio estudio)
         {
+            MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
+            if (usuarioLogueado == null)
+                return;
+            estudio.UsuarioId = usuarioLogueado.UsuarioIdLogueado;
             if (estudio.EstudioId == 0)
             {
                 using (this.servicioCandidato)
@@ -283,7 +299,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     this.servicioCandidato.GuardarCambios();
                 }
             }
-            else
+            else if (this.unidadTrabajo.EstudiosCandiddatos.Query().Any(p => p.EstudioId == estudio.EstudioId && p.UsuarioId == estudio.UsuarioId))
             {
                 using (this.servicioCandidato)
                 {
@@ -297,6 +313,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         {
             Estudio estudio = new Estudio();
             MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
+            if (usuarioLogueado == null)
+                return "";
             if (idEstudio > 0)
             {
                 using (this.servicioCandidato)
@@ -312,8 +330,11 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         [HttpPost]
         public void BorrarEstudio(int idEstudio)
         {
+            MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
             using (this.servicioCandidato)
             {
+                if (usuarioLogueado == null || !this.unidadTrabajo.EstudiosCandiddatos.Query().Any(p => p.EstudioId == idEstudio && p.UsuarioId == usuarioLogueado.UsuarioIdLogueado))
+                    return;
                 this.servicioCandidato.EliminaEstudio(new Estudio { EstudioId = idEstudio });
                 this.servicioCandidato.GuardarCambios();
             }
@@ -321,10 +342,14 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         [HttpPost]
         public void GrabaConocimientoIdioma(Idioma idioma)
         {
+            MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
+            if (usuarioLogueado == null)
+                return;
+            idioma.UsuarioId = usuarioLogueado.UsuarioIdLogueado;
             idioma.UltimaActualizacion = DateTime.Now;
             using (this.servicioCandidato)
             {
-                if (idioma.ConocimientoId == 0) this.servicioCandidato.NuevoConocimiento(idioma); else this.servicioCandidato.ActualizaConocimiento(idioma);
+                if (idioma.ConocimientoId == 0) this.servicioCandidato.NuevoConocimiento(idioma); else if (this.unidadTrabajo.ConocimientosCandidatos.Query().Any(p => p.ConocimientoId == idioma.ConocimientoId && p.UsuarioId == idioma.UsuarioId)) this.servicioCandidato.ActualizaConocimiento(idioma);
                 this.servicioCandidato.GuardarCambios();
             }
         }
@@ -332,10 +357,14 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         [HttpPost]
         public void GrabaConocimientoGeneral(General general)
         {
+            MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
+            if (usuarioLogueado == null)
+                return;
+            general.UsuarioId = usuarioLogueado.UsuarioIdLogueado;
             general.UltimaActualizacion = DateTime.Now;
             using (this.servicioCandidato)
             {
-                if (general.ConocimientoId == 0) this.servicioCandidato.NuevoConocimiento(general); else this.servicioCandidato.ActualizaConocimiento(general);
+                if (general.ConocimientoId == 0) this.servicioCandidato.NuevoConocimiento(general); else if (this.unidadTrabajo.ConocimientosCandidatos.Query().Any(p => p.ConocimientoId == general.ConocimientoId && p.UsuarioId == general.UsuarioId)) this.servicioCandidato.ActualizaConocimiento(general);
                 this.servicioCandidato.GuardarCambios();
             }
         }
@@ -352,6 +381,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             else
             {
                 MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
+                if (usuarioLogueado == null)
+                    return "";
                 Idioma conocimiento = new Idioma();
 
                 Dictionary<int, string> diccionarioNivelesConocimiento = new Dictionary<int, string>();
@@ -385,6 +416,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             else
             {
                 MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
+                if (usuarioLogueado == null)
+                    return "";
                 General conocimiento = new General();
 
                 Dictionary<int, string> diccionarioNivelesConocimiento = new Dictionary<int, string>();
@@ -409,8 +442,11 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         [HttpPost]
         public void BorrarConocimiento(int idConocimiento)
         {
+            MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
             using (this.servicioCandidato)
             {
+                if (usuarioLogueado == null || !this.unidadTrabajo.ConocimientosCandidatos.Query().Any(p => p.ConocimientoId == idConocimiento && p.UsuarioId == usuarioLogueado.UsuarioIdLogueado))
+                    return;
                 this.servicioCandidato.EliminarConocimiento(new Conocimiento { ConocimientoId = idConocimiento });
                 this.servicioCandidato.GuardarCambios();
             }
@@ -442,7 +478,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 return "";
         }
         [HttpGet]
-        public ViewResult ObtenConocimientos()
+        public ActionResult ObtenConocimientos()
         {
             MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
 
@@ -465,8 +501,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
              }
              else
              {
-                this.RedirectToAction("Index", "Home", new { Controller = "Home" });
-                return null; 
+                return this.RedirectToAction("Index", "Home", new { Controller = "Home" });
              }
         }
 
@@ -519,7 +554,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         /// </summary>
         /// <param name="idOferta"></param>
         /// <returns></returns>
-        [HttpGet]
+        [HttpPost]
         public ViewResult InscribirseAOferta(int idOferta)
         {
             MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
@@ -549,6 +584,13 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         public RedirectToRouteResult ObtenerOfertaTrabajo(int idOferta)
         {
             return RedirectToAction("ObtenerOferta", "Oferta", new { idOferta = idOferta});
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                this.unidadTrabajo.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

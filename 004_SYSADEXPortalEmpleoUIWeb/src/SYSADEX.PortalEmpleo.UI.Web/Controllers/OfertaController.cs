@@ -96,7 +96,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 unidadTrabajo.ContextoDA.Configuration.LazyLoadingEnabled = false;
                 using (_OfertasServ)
                 {
-                    listaInscritos = _OfertasServ.ObtenerInscripcionesOferta(idOferta);
+                    listaInscritos = _OfertasServ.ObtenerInscripcionesOferta(idOferta).Where(p => p.OfertaTrabajo.EmpresaId == _MiSesion.UsuarioIdLogueado).ToList();
 
                     ViewBag.TotalRegistros = listaInscritos.Count();
                 }
@@ -162,7 +162,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     {
                         empServ.PublicarNuevaOferta(oferta);
                     }
-                    else
+                    else if (unidadTrabajo.OfertasTrabajo.Query().Any(p => p.OfertaTrabajoId == oferta.OfertaTrabajoId && p.EmpresaId == oferta.EmpresaId))
                     {
                         empServ.ActualizarOfertaPublidada(oferta);
                     }
@@ -179,7 +179,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             {
                 var _MiSesion = Session["MiSesion"] as MiSesion;
 
-                if (_MiSesion != null && _MiSesion.TipoUsuario == "E")
+                if (_MiSesion != null && _MiSesion.TipoUsuario == "E" && unidadTrabajo.OfertasTrabajo.Query().Any(p => p.OfertaTrabajoId == idOferta && p.EmpresaId == _MiSesion.UsuarioIdLogueado))
                 {
                     using (var empServ = new EmpresaServicio(unidadTrabajo))
                     {
@@ -188,6 +188,13 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     }
                 }
             }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                unidadTrabajo.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

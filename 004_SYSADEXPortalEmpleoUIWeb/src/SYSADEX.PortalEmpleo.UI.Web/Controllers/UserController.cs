@@ -19,7 +19,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         public UserController()
         {
             cadenaConexion = ConfigurationManager.ConnectionStrings["SYSADEXPortalEmpleoConexion"].ConnectionString;
-            UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion);
+            unidadTrabajo = new UnidadTrabajo(cadenaConexion);
         }
 
         [HttpGet]
@@ -39,9 +39,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         public String CompruebaDatosLogin(String email, String password)
         {
             String respuesta = "KO";
-            UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion);
-            Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == email && p.Clave == password);
-            if (usuario != null)
+            Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == email);
+            if (usuario != null && Util.CompruebaClave(password, usuario.Clave))
             {
                 MiSesion miSesion = new MiSesion()
                 {
@@ -49,7 +48,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     TipoUsuario = TipoUsuarioToString(usuario),
                     UsuarioIdLogueado = usuario.UsuarioId,
                     NombreUsuario = usuario.NombreUsuario,
-                    PasswordLoginUsuario = password,
+                    PasswordLoginUsuario = usuario.Clave,
                     EmailLoginUsuario = email
                 };
                 Session["MiSesion"] = miSesion;
@@ -66,17 +65,16 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             if (Session["MiSesion"] != null)
             {
                 miSesion = Session["MiSesion"] as MiSesion;
-                if (miSesion.EmailLoginUsuario == Request["txtEmailLogin"].ToString() && miSesion.PasswordLoginUsuario == Request["txtContrasenya"].ToString())
+                if (miSesion.EmailLoginUsuario == Request["txtEmailLogin"].ToString() && Util.CompruebaClave(Request["txtContrasenya"].ToString(), miSesion.PasswordLoginUsuario))
                 {
                     inicioSesion = true;
                 }
             }
             else
             {
-                UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion);
                 string email = Request["txtEmailLogin"].ToString(), contrasenya = Request["txtContrasenya"].ToString();
-                Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == email && p.Clave == contrasenya);
-                if (usuario != null)
+                Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == email);
+                if (usuario != null && Util.CompruebaClave(contrasenya, usuario.Clave))
                 {
                     miSesion = new MiSesion()
                     {
@@ -128,10 +126,11 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             string mail = Request["txtEmailLogin"].ToString();
             string contrasenya = Request["txtContrasenya"].ToString();
             string confirmaCtsnya = Request["txtConfirmaContraseña"].ToString();
+            string hashClave = Util.CalculaHashClave(contrasenya);
             int iUsuarioId = 0;
+            MiSesion sesionActual = Session["MiSesion"] as MiSesion;
 
-            UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion);
-            Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == mail && p.Clave == contrasenya);
+            Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == mail);
             if (usuario != null)
             {
                 Response.Write("<script type='text/javascript'>alert('Usuario ya existe');</script>");
@@ -143,7 +142,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 {
                     Candidato can = new Candidato()
                     {
-                        Clave = contrasenya,
+                        Clave = hashClave,
                         Email = mail,
                         NombreUsuario = nombreUsuario,
                     };
@@ -158,7 +157,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 {
                     Empresa emp = new Empresa()
                     {
-                        Clave = contrasenya,
+                        Clave = hashClave,
                         Email = mail,
                         NombreUsuario = nombreUsuario,
                     };
@@ -167,13 +166,13 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     iUsuarioId = emp.UsuarioId;
                 }
             }
-            else if (tipoUsuario == "A")
+            else if (tipoUsuario == "A" && sesionActual != null && sesionActual.TipoUsuario == "A")
             {
                 using (AdministradorServicio servicio = new AdministradorServicio(unidadTrabajo))
                 {
                     Administrador adm = new Administrador()
                     {
-                        Clave = contrasenya,
+                        Clave = hashClave,
                         Email = mail,
                         NombreUsuario = nombreUsuario,
                     };
@@ -182,6 +181,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     iUsuarioId = adm.UsuarioId;
                 }
             }
+            if (iUsuarioId == 0)
+                return RedirectToAction("Index", new { controller = "Home" });
             MiSesion miSesion = new MiSesion()
             {
                 Logueado = true,
@@ -189,7 +190,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 UsuarioIdLogueado = iUsuarioId,
                 NombreUsuario = nombreUsuario,
                 EmailLoginUsuario = mail,
-                PasswordLoginUsuario = contrasenya
+                PasswordLoginUsuario = hashClave
             };
             Session["MiSesion"] = miSesion;
             return RedirectToAction("Index", new { controller = "Home" });
@@ -202,17 +203,20 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         }
 
         [HttpPost]
-        public ViewResult EditPerfilUsuario(Usuario usuario)
+        public ActionResult EditPerfilUsuario(Usuario usuario)
         {
             Usuario u = null;
             MiSesion miSesion = (Session["MiSesion"] as MiSesion);
+            if (miSesion == null)
+                return RedirectToAction("Index", new { controller = "Home" });
             using (UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion))
             {
                 u = unidadTrabajo.Usuarios.Primer(p => p.UsuarioId == miSesion.UsuarioIdLogueado);
                 if (usuario != null)
                 {
                     u.NombreUsuario = usuario.NombreUsuario;
-                    u.Clave = usuario.Clave;
+                    if (!String.IsNullOrEmpty(usuario.Clave))
+                        u.Clave = Util.CalculaHashClave(usuario.Clave);
                     unidadTrabajo.GrabarCambios();
                     miSesion.NombreUsuario = u.NombreUsuario;
                     Session["MiSesion"] = miSesion;
@@ -224,10 +228,12 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         }
 
         [HttpGet]
-        public ViewResult PerfilUsuario()
+        public ActionResult PerfilUsuario()
         {
             Usuario u = new Usuario();
             MiSesion miSesion = (Session["MiSesion"] as MiSesion);
+            if (miSesion == null)
+                return RedirectToAction("Index", new { controller = "Home" });
             using (UnidadTrabajo unidadTrabajo = new UnidadTrabajo(cadenaConexion))
             {
                 u = unidadTrabajo.Usuarios.Primer(p => p.UsuarioId == miSesion.UsuarioIdLogueado);
@@ -254,17 +260,18 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     Usuario usuario = unidadTrabajo.Usuarios.Primer(p => p.Email == email);
                     if (usuario != null)
                     {
-                        usuario.Clave = Util.GeneraStringAleatorio();
-                        unidadTrabajo.GrabarCambios();
+                        string nuevaClave = Util.GeneraStringAleatorio();
+                        usuario.Clave = Util.CalculaHashClave(nuevaClave);
                         string subject = System.Configuration.ConfigurationManager.AppSettings["emailSubject"];
                         string body = System.Configuration.ConfigurationManager.AppSettings["bodyEmailNuevoPassword"];
-                        body = String.Format(body, usuario.Clave);
+                        body = String.Format(body, nuevaClave);
                         System.Net.Mail.MailMessage mail = new System.Net.Mail.MailMessage();
                         mail.To.Add(email);
                         mail.Subject = subject;
                         mail.Body = body;
                         System.Net.Mail.SmtpClient smtp = new System.Net.Mail.SmtpClient();
                         smtp.Send(mail);
+                        unidadTrabajo.GrabarCambios();
                         respuesta = "OK";
                     }
                 }
@@ -274,6 +281,13 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 }
             }
             return respuesta;
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                unidadTrabajo.Dispose();
+            base.Dispose(disposing);
         }
     }
 

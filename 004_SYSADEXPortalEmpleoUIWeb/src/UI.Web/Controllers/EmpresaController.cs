@@ -28,10 +28,12 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         }
 
         [HttpGet]
-        public ViewResult ObtenerDatosEmpresa()
+        public ActionResult ObtenerDatosEmpresa()
         {
             Empresa empresa = new Empresa();
             var miSesion = Session["MiSesion"] as MiSesion;
+            if (miSesion == null)
+                return RedirectToAction("Index", new { controller = "Home" });
             using (servicioEmpresa)
             {
                 empresa = servicioEmpresa.Obtener(miSesion.UsuarioIdLogueado);
@@ -41,9 +43,11 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         }
 
         [HttpPost]
-        public ViewResult GuardarDatosEmpresa(Empresa empresa, HttpPostedFileBase logoEmpresa)
+        public ActionResult GuardarDatosEmpresa(Empresa empresa, HttpPostedFileBase logoEmpresa)
         {
             var miSesion = Session["MiSesion"] as MiSesion;
+            if (miSesion == null)
+                return RedirectToAction("Index", new { controller = "Home" });
             Empresa empresaRetorno = new Empresa();
 
             if (empresa.UsuarioId == miSesion.UsuarioIdLogueado)
@@ -78,9 +82,11 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         }
 
         [HttpGet]
-        public ViewResult ObtenerOfertasPublicadas(int page = 1)
+        public ActionResult ObtenerOfertasPublicadas(int page = 1)
         {
             var miSesion = Session["MiSesion"] as MiSesion;
+            if (miSesion == null)
+                return RedirectToAction("Index", new { controller = "Home" });
             List<OfertaTrabajo> listaOfertas = new List<OfertaTrabajo>();
             unidadTrabajo.ContextoDA.Configuration.LazyLoadingEnabled = false;
             using (servicioEmpresa)
@@ -101,6 +107,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 using (servicioEmpresa)
                 {
                     var oferta = servicioEmpresa.ObtenerDatosOfertaPublicada(idOferta);
+                    if (oferta.EmpresaId != miSesion.UsuarioIdLogueado)
+                        return;
                     oferta.EstaActiva = false;
                     servicioEmpresa.ActualizarOfertaPublidada(oferta);
                     servicioEmpresa.GuardarCambios();
@@ -127,6 +135,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             {
                 using (servicioEmpresa)
                 {
+                    if (!unidadTrabajo.InscripcionesCandidato.Query().Any(p => p.InscripcionId == idInscripcion && p.OfertaTrabajo.EmpresaId == miSesion.UsuarioIdLogueado))
+                        return;
                     EstadoInscripcionOfertaEnum estadoInscripcion = EstadoInscripcionOfertaEnum.EnProcesoRevision;
                     if (Descartar)
                     {
@@ -138,9 +148,11 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             }
         }
         [HttpGet]
-        public ViewResult ListarTests()
+        public ActionResult ListarTests()
         {
             var miSesion = Session["MiSesion"] as MiSesion;
+            if (miSesion == null)
+                return RedirectToAction("Index", new { controller = "Home" });
             List<TestOferta> tests = new List<TestOferta>();
             int totalRegistros = 0;
 
@@ -187,7 +199,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 if (key.ToString().Contains("UsuarioId"))
                 {
                     test.UsuarioId = int.Parse(form[key.ToString()]);
-                    if (test.UsuarioId != miSesion.UsuarioIdLogueado)
+                    if (miSesion != null && test.UsuarioId != miSesion.UsuarioIdLogueado)
                     {
                         test.UsuarioId = miSesion.UsuarioIdLogueado;
                     }
@@ -223,6 +235,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     else
                     {
                         var testOfertaUpdate = servicioEmpresa.ObtenerTest(test.TestOfertaId);
+                        if (testOfertaUpdate.UsuarioId != miSesion.UsuarioIdLogueado)
+                            return;
                         foreach (var pregunta in test.PreguntasTestOferta)
                         {
                             if (testOfertaUpdate.PreguntasTestOferta.Any(p => p.PreguntaTestOfertaId == pregunta.PreguntaTestOfertaId))
@@ -244,7 +258,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 }
             }
         }
-        [HttpGet]
+        [HttpPost]
         public RedirectToRouteResult CancelaTestOferta(int idTest)
         {
             var miSesion = Session["MiSesion"] as MiSesion;
@@ -253,9 +267,12 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 using (var servicioEmpresa = new EmpresaServicio(unidadTrabajo))
                 {
                     var test = servicioEmpresa.ObtenerTest(idTest);
-                    test.OfertasTrabajo.Clear();
-                    servicioEmpresa.BorrarTestOferta(test);
-                    servicioEmpresa.GuardarCambios();
+                    if (test.UsuarioId == miSesion.UsuarioIdLogueado)
+                    {
+                        test.OfertasTrabajo.Clear();
+                        servicioEmpresa.BorrarTestOferta(test);
+                        servicioEmpresa.GuardarCambios();
+                    }
                 }
             }
             return RedirectToAction("ListarTests", new { controller = "Empresa" });
@@ -280,6 +297,13 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             ViewBag.DiccionarioNivelesConocimientoTexto = DiccionarioNivelesConocimientoTexto;
             ViewBag.DiccionarioNivelesExperienciaTexto = DiccionarioNivelesExperienciaTexto;
             return View("~/Views/Empresa/ViewVerCVCandidato.cshtml",candidato);
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                unidadTrabajo.Dispose();
+            base.Dispose(disposing);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using SYSADEX.PortalEmpleo.Dominio.Servicio;
+using SYSADEX.PortalEmpleo.Dominio.Servicio.Utiles;
 using SYSADEX.PortalEmpleo.Infraestructura.Datos;
 using System.Configuration;
 
@@ -103,7 +104,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Test
                 {
                     NombreUsuario = "Andy",
                     Email = "andres.molina@correo.example",
-                    Clave = "<clave>",
+                    Clave = Util.CalculaHashClave("<clave>"),
                     CartaPresentacion = "Esto es un ejemplo de carta de presentación",
                     DatosPersonales = new DatosPersonales()
                     {
