@@ -7,7 +7,7 @@
 set -euo pipefail
 RAIZ="$(cd "$(dirname "$0")/.." && pwd)"
 EJECUCION="$RAIZ/.ejecucion"
-WEB="$RAIZ/004_SYSADEXPortalEmpleoUIWeb/src"
+WEB="$RAIZ/SYSADEX.PortalEmpleo.UI.Web"
 PUERTO_SMTP=2525          # el mismo que system.net/mailSettings en Web.config
 CORREO="$EJECUCION/correo" # cada correo enviado queda en $CORREO/new
 
@@ -49,7 +49,7 @@ case "${1:-}" in
     consola)
         instalar; base_datos; compilar
         su postgres -c "dropdb --if-exists --force sysadex_portalempleo"
-        cd "$RAIZ/005_SYSADEXPortalEmpleoDominioTest/bin/Debug/net48"
+        cd "$RAIZ/SYSADEX.PortalEmpleo.Dominio.Test/bin/Debug/net48"
         mono SYSADEX.PortalEmpleo.Dominio.Test.exe
         ;;
     iniciar)

@@ -1,0 +1,1 @@
+<%@ Application Codebehind="Global.asax.cs" Inherits="SYSADEX.PortalEmpleo.UI.Web.MvcApplication" Language="C#" %>
