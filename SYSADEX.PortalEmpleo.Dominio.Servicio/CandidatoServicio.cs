@@ -162,7 +162,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         /// <param name="estudio">estudio a añadir</param>
         public void NuevoEstudio(Estudio estudio)
         {
-            unidadTrabajo.EstudiosCandiddatos.Anyadir(estudio);
+            unidadTrabajo.EstudiosCandidatos.Anyadir(estudio);
         }
 
         /// <summary>
@@ -171,7 +171,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         /// <param name="estudio">estudio a eliminar</param>
         public void EliminaEstudio(Estudio estudio)
         {
-            unidadTrabajo.EstudiosCandiddatos.Borrar(estudio);
+            unidadTrabajo.EstudiosCandidatos.Borrar(estudio);
         }
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         /// <param name="estudio">estudio a actualizar</param>
         public void ActualizaEstudio(Estudio estudio)
         {
-            unidadTrabajo.EstudiosCandiddatos.Actualizar(estudio);
+            unidadTrabajo.EstudiosCandidatos.Actualizar(estudio);
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         /// <returns>Estudio</returns>
         public Estudio ObtenerEstudioPorId(int idEstudio)
         {
-            return unidadTrabajo.EstudiosCandiddatos.Primer(p => p.EstudioId == idEstudio);
+            return unidadTrabajo.EstudiosCandidatos.Primer(p => p.EstudioId == idEstudio);
         }
 
         /// <summary>
@@ -204,19 +204,19 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         {
             Candidato candidato = query.Where(p => p.UsuarioId == idCandidato).Include(p => p.Estudios).FirstOrDefault();
 
-            List<Estudio> listaExperiencias = null;
+            List<Estudio> listaEstudios = null;
 
             if (inicioPagina.HasValue && NumeroResultados.HasValue)
             {
                 int paginaDesde = inicioPagina.Value * NumeroResultados.Value;
-                listaExperiencias = candidato.Estudios.Skip(paginaDesde).Take(NumeroResultados.Value).ToList();
+                listaEstudios = candidato.Estudios.Skip(paginaDesde).Take(NumeroResultados.Value).ToList();
             }
             else
             {
-                listaExperiencias = candidato.Estudios.ToList();
+                listaEstudios = candidato.Estudios.ToList();
             }
 
-            return listaExperiencias;
+            return listaEstudios;
         }
 
         #endregion
@@ -273,19 +273,19 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         {
             Candidato candidato = query.Where(p => p.UsuarioId == idCandidato).Include(p => p.Conocimientos).FirstOrDefault();
 
-            List<Conocimiento> listaExperiencias = null;
+            List<Conocimiento> listaConocimientos = null;
 
             if (inicioPagina.HasValue && NumeroResultados.HasValue)
             {
                 int paginaDesde = inicioPagina.Value * NumeroResultados.Value;
-                listaExperiencias = candidato.Conocimientos.Skip(paginaDesde).Take(NumeroResultados.Value).ToList();
+                listaConocimientos = candidato.Conocimientos.Skip(paginaDesde).Take(NumeroResultados.Value).ToList();
             }
             else
             {
-                listaExperiencias = candidato.Conocimientos.ToList();
+                listaConocimientos = candidato.Conocimientos.ToList();
             }
 
-            return listaExperiencias;
+            return listaConocimientos;
         }
 
         #endregion

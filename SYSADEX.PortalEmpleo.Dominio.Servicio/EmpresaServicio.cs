@@ -91,7 +91,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
 			unidadTrabajo.OfertasTrabajo.Borrar(oferta);
 		}
 
-		public void ActualizarOfertaPublidada(OfertaTrabajo oferta)
+		public void ActualizarOfertaPublicada(OfertaTrabajo oferta)
 		{
 			if (oferta.EstaActiva == false)
 			{

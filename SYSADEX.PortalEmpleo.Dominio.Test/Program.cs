@@ -178,12 +178,12 @@ namespace SYSADEX.PortalEmpleo.Dominio.Test
         }
 
 
-        public void InscripcionOferta(InscripcionCandidato oferta)
+        public void InscripcionOferta(InscripcionCandidato inscripcion)
         {
             unidadTrabajo = new UnidadTrabajo(cadenaConexion);
             using (CandidatoServicio candidatoServicio = new CandidatoServicio(unidadTrabajo))
             {
-                candidatoServicio.NuevaInscripcionOferta(oferta);
+                candidatoServicio.NuevaInscripcionOferta(inscripcion);
                 candidatoServicio.GuardarCambios();
             }
 

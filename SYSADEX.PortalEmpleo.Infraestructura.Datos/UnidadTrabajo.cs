@@ -14,7 +14,7 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos
         private ContextoDA contexto;
         private RepositorioBase<Usuario> usuarios;
         private RepositorioBase<ExperienciaLaboral> experienciasLaboralesCandidatos;
-        private RepositorioBase<Estudio> estudiosCandiddato;
+        private RepositorioBase<Estudio> estudiosCandidatos;
         private RepositorioBase<CategoriaOferta> categoriasOfertas;
         private RepositorioBase<Conocimiento> conocimientosCandidatos;
         private RepositorioBase<CertificadoCandidato> certificadosCandidatos;
@@ -113,16 +113,16 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos
         /// <summary>
         /// Repositorio de estudios de candidatos
         /// </summary>
-        public RepositorioBase<Estudio> EstudiosCandiddatos
+        public RepositorioBase<Estudio> EstudiosCandidatos
         {
             get
             {
-                if (estudiosCandiddato == null)
+                if (estudiosCandidatos == null)
                 {
-                    estudiosCandiddato = new RepositorioBase<Estudio>(contexto);
+                    estudiosCandidatos = new RepositorioBase<Estudio>(contexto);
                 }
 
-                return estudiosCandiddato;
+                return estudiosCandidatos;
             }
         }
 

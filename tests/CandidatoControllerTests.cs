@@ -55,7 +55,7 @@ namespace SYSADEX.PortalEmpleo.Tests
             var sesion = NuevoCandidato("experiencias1");
             var id = sesion.UsuarioIdLogueado;
 
-            Assert.Equal("Controles/vucExperinciaLaboralCandidato", Candidato(sesion).CargaExperienciaLaboral(0));
+            Assert.Equal("Controles/vucExperienciaLaboralCandidato", Candidato(sesion).CargaExperienciaLaboral(0));
             Candidato(sesion).GrabaExperienciaLaboral(new ExperienciaLaboral { UsuarioId = id, DescripcionPuesto = "Camarero" });
             var experiencia = ((List<ExperienciaLaboral>)((ViewResult)Candidato(sesion).ObtenerExperienciasLaborales()).Model).Single();
             Candidato(sesion).GrabaExperienciaLaboral(new ExperienciaLaboral { ExperienciaLaboralId = experiencia.ExperienciaLaboralId, UsuarioId = id, DescripcionPuesto = "Jefe de sala" });

@@ -215,7 +215,7 @@ namespace SYSADEX.PortalEmpleo.Tests
                 Assert.Null(oferta.FechaBaja);
                 idOferta = oferta.OfertaTrabajoId;
                 oferta.EstaActiva = false;
-                servicio.ActualizarOfertaPublidada(oferta);
+                servicio.ActualizarOfertaPublicada(oferta);
                 servicio.GuardarCambios();
             }
             using (var servicio = new EmpresaServicio(Entorno.NuevaUnidad()))

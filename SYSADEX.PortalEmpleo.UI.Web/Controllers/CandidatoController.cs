@@ -158,7 +158,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 }
             }
             this.ViewBag.UsuarioId = usuarioLogueado.UsuarioIdLogueado;
-            return ControllerExtension.RenderPartialViewToString(this, "Controles/vucExperinciaLaboralCandidato", experiencia);
+            return ControllerExtension.RenderPartialViewToString(this, "Controles/vucExperienciaLaboralCandidato", experiencia);
         }
 
         [HttpPost]
@@ -299,7 +299,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     this.servicioCandidato.GuardarCambios();
                 }
             }
-            else if (this.unidadTrabajo.EstudiosCandiddatos.Query().Any(p => p.EstudioId == estudio.EstudioId && p.UsuarioId == estudio.UsuarioId))
+            else if (this.unidadTrabajo.EstudiosCandidatos.Query().Any(p => p.EstudioId == estudio.EstudioId && p.UsuarioId == estudio.UsuarioId))
             {
                 using (this.servicioCandidato)
                 {
@@ -333,7 +333,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             MiSesion usuarioLogueado = Session["MiSesion"] as MiSesion;
             using (this.servicioCandidato)
             {
-                if (usuarioLogueado == null || !this.unidadTrabajo.EstudiosCandiddatos.Query().Any(p => p.EstudioId == idEstudio && p.UsuarioId == usuarioLogueado.UsuarioIdLogueado))
+                if (usuarioLogueado == null || !this.unidadTrabajo.EstudiosCandidatos.Query().Any(p => p.EstudioId == idEstudio && p.UsuarioId == usuarioLogueado.UsuarioIdLogueado))
                     return;
                 this.servicioCandidato.EliminaEstudio(new Estudio { EstudioId = idEstudio });
                 this.servicioCandidato.GuardarCambios();

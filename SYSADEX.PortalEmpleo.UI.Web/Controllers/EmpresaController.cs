@@ -110,7 +110,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     if (oferta.EmpresaId != miSesion.UsuarioIdLogueado)
                         return;
                     oferta.EstaActiva = false;
-                    servicioEmpresa.ActualizarOfertaPublidada(oferta);
+                    servicioEmpresa.ActualizarOfertaPublicada(oferta);
                     servicioEmpresa.GuardarCambios();
                 }
             }

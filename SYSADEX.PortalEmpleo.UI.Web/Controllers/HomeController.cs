@@ -46,7 +46,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             }
 
             IList<OfertaTrabajo> lstOfertas = new List<OfertaTrabajo>();
-            lstOfertas = this.FiltrajeOfetasTrabajo(filtro, numeroPagina, 10);
+            lstOfertas = this.FiltrajeOfertasTrabajo(filtro, numeroPagina, 10);
 
             ViewBag.OfertasTrabajo = lstOfertas;
             ViewBag.TotalRegistros = this.TotalOfertasFiltraje(filtro);
@@ -73,19 +73,19 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 numeroPagina = int.Parse(Request["page"]);
             }
 
-            lstOfertas = FiltrajeOfetasTrabajo(parametrosBusqueda, numeroPagina, 10);
+            lstOfertas = FiltrajeOfertasTrabajo(parametrosBusqueda, numeroPagina, 10);
             ViewBag.OfertasTrabajo = lstOfertas;
             ViewBag.TotalRegistros = this.TotalOfertasFiltraje(parametrosBusqueda);
 
             return PartialView("~/Views/Home/Controles/vucListadoOfertas.cshtml", lstOfertas);
         }
 
-        private List<OfertaTrabajo> FiltrajeOfetasTrabajo(JsonParametrosBusquedaOfertas filtro, int numerPagina, int numeroResultados)
+        private List<OfertaTrabajo> FiltrajeOfertasTrabajo(JsonParametrosBusquedaOfertas filtro, int numeroPagina, int numeroResultados)
         {
             List<OfertaTrabajo> lstRes = new List<OfertaTrabajo>();
             using (OfertasServicio srvOfertas = new OfertasServicio(new UnidadTrabajo(this.cadenaConexion)))
             {
-                lstRes = srvOfertas.ObtenerOfertasTrabajoFiltraje(numerPagina, numeroResultados, "FechaAlta", "DESC", filtro.PalabrasClave, filtro.EmpresaId, null, filtro.ProvinciaId, filtro.CategoriaOfertaId, filtro.SubcategoriaOfertaId, filtro.RangoSalarialMin, filtro.RangoSalarialMax);
+                lstRes = srvOfertas.ObtenerOfertasTrabajoFiltraje(numeroPagina, numeroResultados, "FechaAlta", "DESC", filtro.PalabrasClave, filtro.EmpresaId, null, filtro.ProvinciaId, filtro.CategoriaOfertaId, filtro.SubcategoriaOfertaId, filtro.RangoSalarialMin, filtro.RangoSalarialMax);
             }
             return lstRes;
 

@@ -164,7 +164,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     }
                     else if (unidadTrabajo.OfertasTrabajo.Query().Any(p => p.OfertaTrabajoId == oferta.OfertaTrabajoId && p.EmpresaId == oferta.EmpresaId))
                     {
-                        empServ.ActualizarOfertaPublidada(oferta);
+                        empServ.ActualizarOfertaPublicada(oferta);
                     }
 
                     empServ.GuardarCambios();

@@ -125,7 +125,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             string nombreUsuario = Request["txtNombreUsuario"].ToString();
             string mail = Request["txtEmailLogin"].ToString();
             string contrasenya = Request["txtContrasenya"].ToString();
-            string confirmaCtsnya = Request["txtConfirmaContraseña"].ToString();
+            string confirmaContrasenya = Request["txtConfirmaContraseña"].ToString();
             string hashClave = Util.CalculaHashClave(contrasenya);
             int iUsuarioId = 0;
             MiSesion sesionActual = Session["MiSesion"] as MiSesion;
