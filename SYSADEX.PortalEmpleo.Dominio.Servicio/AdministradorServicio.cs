@@ -20,9 +20,8 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
         }
         public Administrador Obtener(int id)
         {
-            var consulta = query.Where(p => p.UsuarioId == id)
+            return query.Where(p => p.UsuarioId == id)
                                 .FirstOrDefault();
-            return consulta;
         }
         public void Borrar(Administrador obj)
         {

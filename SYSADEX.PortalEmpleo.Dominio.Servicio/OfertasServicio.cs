@@ -28,8 +28,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
             unidadTrabajo.ContextoDA.Configuration.LazyLoadingEnabled = false; 
             principalQuery = query.Include(p => p.Pais).Include(p => p.Provincia).Include(p => p.CategoriaOferta).Include(p => p.SubcategoriaOferta).Include(p => p.TestOferta).Include(p => p.InscripcionesCandidatos).Include(p => p.Empresa);                
             principalQuery = principalQuery.Where(o => o.OfertaTrabajoId == id);
-            OfertaTrabajo consulta = principalQuery.FirstOrDefault();
-            return consulta;
+            return principalQuery.FirstOrDefault();
         }
 
         public List<OfertaTrabajo> ObtenerOfertasTrabajoFiltraje(int numeroPagina, int numeroResultados, string orderByColumna, string tipoOrden, string palabrasClave, int? idEmpresa, int? idPais, int? idProvincia, int? idCategoriaOferta, int? idsubcategoriaOferta, double? rangoMinSalarial, double? rangoMaxSalarial)
@@ -174,8 +173,7 @@ namespace SYSADEX.PortalEmpleo.Dominio.Servicio
 
         public List<InscripcionCandidato> ObtenerInscripcionesOferta(int idOferta)
         {
-            var consulta = unidadTrabajo.InscripcionesCandidato.Query().Include(p => p.Candidato).Include(p => p.OfertaTrabajo).Where(i => i.OfertaTrabajoId == idOferta).ToList();
-            return consulta;
+            return unidadTrabajo.InscripcionesCandidato.Query().Include(p => p.Candidato).Include(p => p.OfertaTrabajo).Where(i => i.OfertaTrabajoId == idOferta).ToList();
         }
 
         public void Borrar(OfertaTrabajo obj)

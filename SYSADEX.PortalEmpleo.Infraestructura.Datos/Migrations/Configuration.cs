@@ -14,7 +14,7 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Migrations
             AutomaticMigrationsEnabled = false;
         }
 
-        protected override void Seed(SYSADEX.PortalEmpleo.Infraestructura.Datos.Modelo.Contexto.ContextoDA context) //ContextoDA
+        protected override void Seed(ContextoDA context)
         {
           
         } 

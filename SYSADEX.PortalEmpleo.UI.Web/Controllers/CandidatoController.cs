@@ -45,7 +45,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     this.ViewBag.ProvinciaId = candidato.ProvinciaId;
                     this.ViewBag.PaisId = candidato.PaisId;
                     this.ViewBag.CandidatoId = candidato.UsuarioId;
-                    this.ViewBag.NombreFichero = candidato.UsuarioId.ToString() + ".gif";
+                    this.ViewBag.NombreFichero = candidato.UsuarioId.ToString() + "." + this.extension;
                 }
             }
             return View("~/Views/Candidato/ViewDatosPersonalesCandidato.cshtml", candidato.DatosPersonales);
@@ -77,7 +77,6 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
 
                         //Guardar imagen
                         var ruta = Server.MapPath("~/Content/files/candidato/fotos");
-                        var fileName = ficheroFotoCandidato.FileName;
                         var path = System.IO.Path.Combine(ruta, candidato.UsuarioId.ToString()+"."+ extension);
                         ficheroFotoCandidato.SaveAs(path);
                         this.ViewBag.NombreFichero = candidato.UsuarioId.ToString() + "." + this.extension;
@@ -231,7 +230,6 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     if (fileCV != null && fileCV.ContentLength > 0)
                     {
                         var ruta = Server.MapPath("~/Content/files/candidato/CV");
-                        var fileName = fileCV.FileName;
                         var path = System.IO.Path.Combine(ruta, miCandidato.UsuarioId.ToString() + ".pdf");
                         fileCV.SaveAs(path);
                     }
@@ -564,7 +562,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 using (this.servicioCandidato)
                 {
                     this.unidadTrabajo.ContextoDA.Configuration.LazyLoadingEnabled = false;
-                    InscripcionCandidato inscrito = new InscripcionCandidato { UsuarioId = usuarioLogueado.UsuarioIdLogueado, FechaInscripcion = DateTime.Now, OfertaTrabajoId = idOferta, EstadoInscripcionOferta = 1};
+                    InscripcionCandidato inscrito = new InscripcionCandidato { UsuarioId = usuarioLogueado.UsuarioIdLogueado, FechaInscripcion = DateTime.Now, OfertaTrabajoId = idOferta, EstadoInscripcionOferta = (int)EstadoInscripcionOfertaEnum.EnProcesoRevision};
                     this.servicioCandidato.NuevaInscripcionOferta(inscrito);
                     this.servicioCandidato.GuardarCambios();
                     ofertasInscritas = this.servicioCandidato.ListarOfertasInscritas(usuarioLogueado.UsuarioIdLogueado);

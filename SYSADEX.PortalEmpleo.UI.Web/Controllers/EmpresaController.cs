@@ -66,8 +66,6 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     if (logoEmpresa != null && logoEmpresa.ContentLength > 0)
                     {
                         var path = Server.MapPath("~/Content/files/empresa/fotos");
-
-                        var fileName = logoEmpresa.FileName;
                         var fullPath = System.IO.Path.Combine(path, empresaRetorno.UsuarioId.ToString() + "." + extension);
                         logoEmpresa.SaveAs(fullPath);
                         ViewBag.NombreFichero = empresaRetorno.UsuarioId.ToString() +"."+ extension;
@@ -102,7 +100,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         {
             var miSesion = Session["MiSesion"] as MiSesion;
 
-            if (miSesion!=null && miSesion.TipoUsuario=="E" && idOferta >0 )
+            if (miSesion!=null && miSesion.TipoUsuario == TipoUsuario.Empresa && idOferta >0 )
             {
                 using (servicioEmpresa)
                 {
@@ -120,7 +118,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         public RedirectToRouteResult EditarOfertaTrabajo(int idOferta = 0)
         {
             var miSesion = Session["MiSesion"] as MiSesion;
-            if (miSesion != null && miSesion.TipoUsuario == "E")
+            if (miSesion != null && miSesion.TipoUsuario == TipoUsuario.Empresa)
             {
                 return RedirectToAction("ObtenerOferta", "Oferta", new {idOferta = idOferta});
             }
@@ -131,7 +129,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         public void DescartarInscripcionCandidato(int idInscripcion, bool Descartar)
         {
             var miSesion = Session["MiSesion"] as MiSesion;
-            if (miSesion != null && miSesion.TipoUsuario == "E")
+            if (miSesion != null && miSesion.TipoUsuario == TipoUsuario.Empresa)
             {
                 using (servicioEmpresa)
                 {
@@ -169,7 +167,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         {
             var miSesion = Session["MiSesion"] as MiSesion;
             TestOferta test = new TestOferta();
-            if (miSesion != null && miSesion.TipoUsuario == "E" && idTest >0)
+            if (miSesion != null && miSesion.TipoUsuario == TipoUsuario.Empresa && idTest >0)
             {
                 unidadTrabajo.ContextoDA.Configuration.LazyLoadingEnabled = false;
                 using (var servicioEmpresa = new EmpresaServicio(unidadTrabajo))
@@ -179,7 +177,6 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             }
             return View("~/Views/Empresa/ViewEditarTestOferta.cshtml",test);
         }
-        [AcceptVerbs(HttpVerbs.Post)]
         [HttpPost]
         public void GrabarTestOferta(FormCollection form)
         {
@@ -223,7 +220,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
 
             }
             test.PreguntasTestOferta = preguntasTestOferta;
-            if (miSesion != null && miSesion.TipoUsuario == "E")
+            if (miSesion != null && miSesion.TipoUsuario == TipoUsuario.Empresa)
             {
                 unidadTrabajo.ContextoDA.Configuration.LazyLoadingEnabled = false;
                 using (var servicioEmpresa = new EmpresaServicio(unidadTrabajo))
@@ -262,7 +259,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         public RedirectToRouteResult CancelaTestOferta(int idTest)
         {
             var miSesion = Session["MiSesion"] as MiSesion;
-            if (miSesion != null && miSesion.TipoUsuario == "E")
+            if (miSesion != null && miSesion.TipoUsuario == TipoUsuario.Empresa)
             {
                 using (var servicioEmpresa = new EmpresaServicio(unidadTrabajo))
                 {
@@ -283,7 +280,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         {
             var miSesion = Session["MiSesion"] as MiSesion;
             Candidato candidato = new Candidato();
-            if (miSesion != null && miSesion.TipoUsuario == "E")
+            if (miSesion != null && miSesion.TipoUsuario == TipoUsuario.Empresa)
             {
                 using (var servicioCandidato = new CandidatoServicio(unidadTrabajo))
                 {

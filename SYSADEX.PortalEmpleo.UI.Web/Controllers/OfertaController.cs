@@ -51,8 +51,8 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             {
                 ViewBag.UsuarioId = _MiSesion.UsuarioIdLogueado;
 
-                if (_MiSesion.TipoUsuario == "C" ||
-                    (_MiSesion.TipoUsuario == "E" &&
+                if (_MiSesion.TipoUsuario == TipoUsuario.Candidato ||
+                    (_MiSesion.TipoUsuario == TipoUsuario.Empresa &&
                     oferta.EmpresaId > 0 &&
                     oferta.EmpresaId != _MiSesion.UsuarioIdLogueado))
                 {
@@ -72,7 +72,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             }
             else
             {
-                if (_MiSesion.TipoUsuario == "C")
+                if (_MiSesion.TipoUsuario == TipoUsuario.Candidato)
                 {
                     ViewBag.CandidatoInscrito = inscritoEnOferta;
 
@@ -91,7 +91,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             var _MiSesion = Session["MiSesion"] as MiSesion;
             var listaInscritos = new List<InscripcionCandidato>();
 
-            if (_MiSesion != null && _MiSesion.TipoUsuario == "E")
+            if (_MiSesion != null && _MiSesion.TipoUsuario == TipoUsuario.Empresa)
             {
                 unidadTrabajo.ContextoDA.Configuration.LazyLoadingEnabled = false;
                 using (_OfertasServ)
@@ -110,7 +110,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         {
             var _MiSesion = Session["MiSesion"] as MiSesion;
 
-            if (_MiSesion != null && _MiSesion.TipoUsuario == "E")
+            if (_MiSesion != null && _MiSesion.TipoUsuario == TipoUsuario.Empresa)
             {
                 var testEmpresa = new List<TestOferta>();
                 using (var empServ = new EmpresaServicio(unidadTrabajo))
@@ -143,9 +143,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 ViewBag.OfertaId = idOferta;
             }
 
-            var partialViewResult = PartialView("~/Views/Oferta/Controles/vucTestOfertaTrabajo.cshtml");
-
-            return partialViewResult;
+            return PartialView("~/Views/Oferta/Controles/vucTestOfertaTrabajo.cshtml");
         }
 
         [HttpPost]
@@ -153,7 +151,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
         {
             var _MiSesion = Session["MiSesion"] as MiSesion;
 
-            if (_MiSesion != null && _MiSesion.TipoUsuario == "E")
+            if (_MiSesion != null && _MiSesion.TipoUsuario == TipoUsuario.Empresa)
             {
                 using (var empServ = new EmpresaServicio(unidadTrabajo))
                 {
@@ -179,7 +177,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             {
                 var _MiSesion = Session["MiSesion"] as MiSesion;
 
-                if (_MiSesion != null && _MiSesion.TipoUsuario == "E" && unidadTrabajo.OfertasTrabajo.Query().Any(p => p.OfertaTrabajoId == idOferta && p.EmpresaId == _MiSesion.UsuarioIdLogueado))
+                if (_MiSesion != null && _MiSesion.TipoUsuario == TipoUsuario.Empresa && unidadTrabajo.OfertasTrabajo.Query().Any(p => p.OfertaTrabajoId == idOferta && p.EmpresaId == _MiSesion.UsuarioIdLogueado))
                 {
                     using (var empServ = new EmpresaServicio(unidadTrabajo))
                     {

@@ -100,15 +100,15 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             string tipo = "";
             if (usuario is Candidato)
             {
-                tipo = "C";
+                tipo = TipoUsuario.Candidato;
             }
             else if (usuario is Empresa)
             {
-                tipo = "E";
+                tipo = TipoUsuario.Empresa;
             }
             else if (usuario is Administrador)
             {
-                tipo = "A";
+                tipo = TipoUsuario.Admin;
             }
             return tipo;
         }
@@ -136,7 +136,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 Response.Write("<script type='text/javascript'>alert('Usuario ya existe');</script>");
                 Response.End();
             }
-            if (tipoUsuario == "C")
+            if (tipoUsuario == TipoUsuario.Candidato)
             {
                 using (CandidatoServicio servicio = new CandidatoServicio(unidadTrabajo))
                 {
@@ -151,7 +151,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     iUsuarioId = can.UsuarioId;
                 }
             }
-            else if (tipoUsuario == "E")
+            else if (tipoUsuario == TipoUsuario.Empresa)
             {
                 using (EmpresaServicio servicio = new EmpresaServicio(unidadTrabajo))
                 {
@@ -166,7 +166,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                     iUsuarioId = emp.UsuarioId;
                 }
             }
-            else if (tipoUsuario == "A" && sesionActual != null && sesionActual.TipoUsuario == "A")
+            else if (tipoUsuario == TipoUsuario.Admin && sesionActual != null && sesionActual.TipoUsuario == TipoUsuario.Admin)
             {
                 using (AdministradorServicio servicio = new AdministradorServicio(unidadTrabajo))
                 {
@@ -223,8 +223,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 }
 
             }
-            ViewResult vr = View("~/Views/User/ViewPerfilUsuario.cshtml", u);
-            return vr;
+            return View("~/Views/User/ViewPerfilUsuario.cshtml", u);
         }
 
         [HttpGet]
@@ -238,8 +237,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             {
                 u = unidadTrabajo.Usuarios.Primer(p => p.UsuarioId == miSesion.UsuarioIdLogueado);
             }
-            ViewResult vr = View("~/Views/User/ViewPerfilUsuario.cshtml", u);
-            return vr;
+            return View("~/Views/User/ViewPerfilUsuario.cshtml", u);
 
         }
 

@@ -38,8 +38,8 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Modelo.Contexto
                 if (File.Exists(pathDatosIniBD))
                 {
                     XDocument doc = XDocument.Load(pathDatosIniBD);
-                    List<XElement> paises = doc.Descendants("pais").Select(p => p).ToList();
-                    List<XElement> categorias = doc.Descendants("categoria").Select(c => c).ToList();
+                    List<XElement> paises = doc.Descendants("pais").ToList();
+                    List<XElement> categorias = doc.Descendants("categoria").ToList();
                     Pais pais;
 
                     foreach (var p in paises)

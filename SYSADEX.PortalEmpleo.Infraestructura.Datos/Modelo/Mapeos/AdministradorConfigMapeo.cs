@@ -8,7 +8,7 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Modelo.Mapeos
     {
         public AdministradorConfigMapeo()
         {
-            Map(m => m.Requires("USU_TIPO").HasValue("A").HasMaxLength(1));
+            Map(m => m.Requires("USU_TIPO").HasValue(TipoUsuario.Admin).HasMaxLength(1));
         }
     }
 }

@@ -16,7 +16,7 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Modelo.Mapeos
                 .HasColumnName("USU_CARTAPRESENTACION")
                 .HasMaxLength(500);
 
-            Map(m => m.Requires("USU_TIPO").HasValue("C").HasMaxLength(1));
+            Map(m => m.Requires("USU_TIPO").HasValue(TipoUsuario.Candidato).HasMaxLength(1));
         }
     }
 }

@@ -32,7 +32,7 @@ namespace SYSADEX.PortalEmpleo.Infraestructura.Datos.Modelo.Mapeos
                 .HasColumnName("USU_TELEFONOEMPRESA")
                 .HasMaxLength(100);
 
-            Map(m => m.Requires("USU_TIPO").HasValue("E").HasMaxLength(1));
+            Map(m => m.Requires("USU_TIPO").HasValue(TipoUsuario.Empresa).HasMaxLength(1));
         }
     }
 }
