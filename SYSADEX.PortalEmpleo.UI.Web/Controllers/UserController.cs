@@ -126,7 +126,6 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
             string mail = Request["txtEmailLogin"].ToString();
             string contrasenya = Request["txtContrasenya"].ToString();
             string confirmaContrasenya = Request["txtConfirmaContraseña"].ToString();
-            string hashClave = Util.CalculaHashClave(contrasenya);
             int iUsuarioId = 0;
             MiSesion sesionActual = Session["MiSesion"] as MiSesion;
 
@@ -136,6 +135,7 @@ namespace SYSADEX.PortalEmpleo.UI.Web.Controllers
                 Response.Write("<script type='text/javascript'>alert('Usuario ya existe');</script>");
                 Response.End();
             }
+            string hashClave = Util.CalculaHashClave(contrasenya);
             if (tipoUsuario == TipoUsuario.Candidato)
             {
                 using (CandidatoServicio servicio = new CandidatoServicio(unidadTrabajo))
